@@ -1,0 +1,32 @@
+using System.Xml.Linq;
+using NationalInstruments.CompactRio.FunctionalSafety.Resources;
+using NationalInstruments.Controls;
+using NationalInstruments.Controls.Tables.Model;
+using NationalInstruments.Controls.Tables.Model.Columns;
+using NationalInstruments.Core;
+using NationalInstruments.SourceModel.Persistence;
+
+namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model.Columns
+{
+    /// <summary>
+    /// This column contains the name assigned to each row in the tool
+    /// </summary>
+    internal class RsiNameDataColumn : DataColumn
+    {
+        /// <summary>
+        /// The column holds string values, and its XML name in the shared namespace must stay
+        /// stable so saved tables load. Rows are sorted with RsiNameComparer, not the default
+        /// string order.
+        /// </summary>
+        internal RsiNameDataColumn()
+            : base(
+                XName.Get("Rsi_Name", "http://www.vendor.example/CompactRio/FunctionalSafety/Common"),
+                LocalizedStrings.ColumnManager_Hardware_Name,
+                typeof(string),
+                true)
+        {
+            // sort the column by name
+            Comparer = new RsiNameComparer();
+        }
+    }
+}
