@@ -11,7 +11,6 @@ using NationalInstruments.CompactRio.FunctionalSafety.Common;
 using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.Dfir;
 using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.JSON;
 using NationalInstruments.Compiler.SemanticAnalysis;
-using NationalInstruments.CompactRio.FunctionalSafety.Common.Configuration;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Compiler.Transforms.ErrorReflection;
 using NationalInstruments;
 using NationalInstruments.ExecutionFramework;

@@ -1,5 +1,4 @@
 using NationalInstruments.Compiler;
-using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.BuildProduct;
 using NationalInstruments.Core;
 using NationalInstruments.Dfir;
 using NationalInstruments.Linking;

@@ -2,6 +2,7 @@ using System.ComponentModel.Composition;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SourceModel;
 using NationalInstruments.SourceModel.Envoys;
 using NationalInstruments.Shell;
+using NationalInstruments.CompactRio.FunctionalSafety.Common;
 using static NationalInstruments.CompactRio.FunctionalSafety.Resources.LocalizedStrings;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Editor
@@ -11,7 +12,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
    /// </summary>
    [ExportDocumentAndFileType(typeof(FiniteStateMachineDocumentType), nameof(FiniteStateMachineDefinition),
        DefaultFileName: "Untitled",
-       Namespace: "http://schemas.example/CompactRio/FunctionalSafety/Common",
+       Namespace: FunctionalSafetyNamespaceSchema.ParsableNamespaceName,
        FileExtension: FileExtension,
        FileDescription: FileDescription,
        Weight: 0.5,

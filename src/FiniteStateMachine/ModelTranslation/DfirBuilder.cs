@@ -40,7 +40,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Mod
         {
             // Base visit calls run after the children have been visited, so child elements are
             // translated before their parent's base handling.
-            BaseCalling = ElementVisitorBaseCalling.AfterVisitingChildren;
+            BaseCalling = ElementVisitorBaseCalling.After;
             _cancellationToken = cancellationToken;
             _onDfirRootCreation = onDfirRootCreation;
 
@@ -481,10 +481,10 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Mod
                             // The first transitionable node among the sinks is taken as the
                             // destination state; the remaining sinks are not used.
                             var nextNode = list.OfType<ITransitionable>().First();
-                            var nextNodeSource = _map.GetModelElement(nextNode.AssociatedState) as IState;
+                            var nextNodeSource = _map.GetModelElement((Dfr.Node)nextNode.AssociatedState) as IState;
                             transitionables.ForEach(n =>
                             {
-                                var source = _map.GetModelElement(n.AssociatedState) as IState;
+                                var source = _map.GetModelElement((Dfr.Node)n.AssociatedState) as IState;
                                 var sourceDestinationKey =
                                     new Tuple<IStateNode, IStateNode>(n.AssociatedState, nextNode.AssociatedState);
                                 Dfr.Wire found;

@@ -67,7 +67,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
 
         private const string ElementName = "CompoundState";
 
-        private const string XmlNamespace = "http://schemas.example/CompactRio/FunctionalSafety/Common";
+        private const string XmlNamespace = FunctionalSafetyNamespaceSchema.ParsableNamespaceName;
 
         private readonly List<IState> _orderedDestinations;
         private readonly List<TransitionPersistenceInformation> _transitionsForLoad;
@@ -572,14 +572,14 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
             {
                 // BaseCalling decides whether children are visited before or after this state; a
                 // value that is neither skips the base visit entirely for state-machine visitors.
-                if (finiteStateMachineVisitor.BaseCalling == ElementVisitorBaseCalling.BeforeVisit)
+                if (finiteStateMachineVisitor.BaseCalling == ElementVisitorBaseCalling.Before)
                 {
                     base.AcceptVisitor(visitor);
                 }
 
                 finiteStateMachineVisitor.VisitCompoundState(this);
 
-                if (finiteStateMachineVisitor.BaseCalling == ElementVisitorBaseCalling.AfterVisit)
+                if (finiteStateMachineVisitor.BaseCalling == ElementVisitorBaseCalling.After)
                 {
                     base.AcceptVisitor(visitor);
                 }
@@ -602,7 +602,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
             base.OnPropertyTransacted(item);
             // Runs after every transacted property, so changes to IsInitial can be reconciled with
             // the other states.
-            this.ProcessUpdatingInitialState(item);
+            this.ProcessUpdatingInitialState<CompoundState>(item);
         }
 
         /// <summary>

@@ -45,7 +45,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
     /// <summary>
     /// Unique type identifier for this SSM
     /// </summary>
-    public static readonly BindingKeyword TypeIdentifier = new BindingKeyword(ElementName, FunctionalSafetyConstants.SsmNamespace);
+    public static readonly BindingKeyword TypeIdentifier = new BindingKeyword(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName);
 
     /// <summary>
     /// Name of the "AutoStart" property.
@@ -101,7 +101,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
       obj => obj.FaultLatchTime,
       (obj, value) => obj.FaultLatchTime = (long)value,
       PropertySerializers.LongSerializer,
-      defaultValue: 61);
+      defaultValue: 61L);
 
     /// <summary>
     /// Clipboard data identifier for copy and paste for Safety State Machine.
@@ -129,7 +129,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
 
     public override BindingKeyword ModelDefinitionType => TypeIdentifier;
 
-    public override XName XmlElementName => XName.Get(ElementName, FunctionalSafetyConstants.SsmNamespace);
+    public override XName XmlElementName => XName.Get(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName);
 
     /// <summary>
     /// Gets or sets the state machine root diagram.
@@ -311,8 +311,8 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
     /// </summary>
     /// <param name="elementCreateInfo">Element create info.</param>
     /// <returns>Function definition model.</returns>
-    [ExportDefinitionFactory(ElementName, FunctionalSafetyConstants.SsmNamespace)]
-    [XmlParserFactoryMethod(ElementName, FunctionalSafetyConstants.SsmNamespace)]
+    [ExportDefinitionFactory(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
+    [XmlParserFactoryMethod(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
     public static FiniteStateMachineDefinition Create(IElementCreateInfo elementCreateInfo)
     {
       var result = elementCreateInfo.Host.CreateInstance<FiniteStateMachineDefinition>();
@@ -344,7 +344,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
     public override void AcceptVisitor(IElementVisitor visitor)
     {
       // Base traversal runs before or after the state machine visit, as the visitor asks.
-      if (visitor.BaseCalling == ElementVisitorBaseCalling.Pre)
+      if (visitor.BaseCalling == ElementVisitorBaseCalling.Before)
       {
         base.AcceptVisitor(visitor);
       }
@@ -356,7 +356,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
         stateMachineVisitor.VisitFiniteStateMachine(this);
       }
 
-      if (visitor.BaseCalling == ElementVisitorBaseCalling.Post)
+      if (visitor.BaseCalling == ElementVisitorBaseCalling.After)
       {
         base.AcceptVisitor(visitor);
       }

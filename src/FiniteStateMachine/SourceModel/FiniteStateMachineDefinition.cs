@@ -3,11 +3,8 @@ using System.IO;
 using System.Linq;
 using NationalInstruments.Compiler;
 using NationalInstruments.CompactRio.FunctionalSafety.Common;
-using NationalInstruments.CompactRio.FunctionalSafety.Common.Antlr;
 using NationalInstruments.CompactRio.FunctionalSafety.Common.SourceModel;
-using NationalInstruments.CompactRio.FunctionalSafety.Common.Symbols;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Compiler;
-using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Compiler.Inspection;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Editor;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model;
 using NationalInstruments.MocCommon;
@@ -24,7 +21,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
     /// wiring.
     /// </summary>
     [ExportEnvoyServiceFactory(typeof(IWiringBehavior))]
-    [BindsToModelDefinitionType("FiniteStateMachineDefinition", "http://www.vendor.example/CompactRio/FunctionalSafety/Common")]
+    [BindsToModelDefinitionType("FiniteStateMachineDefinition", FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
     public class FiniteStateMachineCompilerServiceFactory : EnvoyServiceFactory
     {
         protected override EnvoyService CreateService()

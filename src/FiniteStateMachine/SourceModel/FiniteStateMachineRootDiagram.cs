@@ -9,7 +9,6 @@ using NationalInstruments.Core;
 using NationalInstruments.CompactRio.FunctionalSafety.Common;
 using NationalInstruments.CompactRio.FunctionalSafety.Resources;
 using NationalInstruments.CompactRio.FunctionalSafety.Common.SourceModel;
-using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Compiler.Inspection;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Editor;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SourceModel;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model;
@@ -287,7 +286,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
 
         public override XName XmlElementName
         {
-            get { return XName.Get(ElementName, "http://www.vendor.example/CompactRio/FunctionalSafety/Common"); }
+            get { return XName.Get(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName); }
         }
 
         /// <summary>
@@ -295,7 +294,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
         /// </summary>
         /// <param name="elementCreateInfo">The create info for the element.</param>
         /// <returns>The root diagram for XML.</returns>
-        [XmlParserFactoryMethod(ElementName, "http://www.vendor.example/CompactRio/FunctionalSafety/Common")]
+        [XmlParserFactoryMethod(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
         public static FiniteStateMachineRootDiagram Create(IElementCreateInfo elementCreateInfo)
         {
             // The reload constructor is used, and Init then applies the persisted create info.
@@ -314,12 +313,12 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
         {
             // The base visit runs before or after the state machine callback according to the
             // visitor's BaseCalling setting, and not at all otherwise.
-            if (visitor.BaseCalling == ElementVisitorBaseCalling.BeforeIfSpecificMethodNotOverridden)
+            if (visitor.BaseCalling == ElementVisitorBaseCalling.Before)
                 base.AcceptVisitor(visitor);
 
             (visitor as IStateMachineVisitor)?.VisitRootStateMachine(this);
 
-            if (visitor.BaseCalling == ElementVisitorBaseCalling.AfterIfSpecificMethodNotOverridden)
+            if (visitor.BaseCalling == ElementVisitorBaseCalling.After)
                 base.AcceptVisitor(visitor);
         }
         #endregion

@@ -17,7 +17,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
   /// </summary>
   [ExportEnvoyServiceFactory(typeof(IProjectItemInfo))]
   [ProvidedInterface(typeof(IProjectItemProvideContextMenuItems))]
-  [BindsToModelDefinitionType(FiniteStateMachineDefinition.ElementName, FunctionalSafetyConstants.SsmNamespace)]
+  [BindsToModelDefinitionType(FiniteStateMachineDefinition.ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
   public class FiniteStateMachineProjectItemInfoServiceFactory : EnvoyServiceFactory
   {
     protected override EnvoyService CreateService()
@@ -31,7 +31,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
   /// machine files and expose its context menu items.
   /// </summary>
   [ProvidedInterface(typeof(IProjectItemProvideContextMenuItems))]
-  [BindsToModelDefinitionType(FiniteStateMachineDefinition.ElementName, FunctionalSafetyConstants.SsmNamespace)]
+  [BindsToModelDefinitionType(FiniteStateMachineDefinition.ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
   public class FiniteStateMachineProjectItemInfoService : ProjectItemInfoSourceFileReferenceDefaultService
   {
   }

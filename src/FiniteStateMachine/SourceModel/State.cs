@@ -1,14 +1,11 @@
 using ActiproSoftware.Text.Implementation;
 using NationalInstruments.Compiler;
 using NationalInstruments.CompactRio.FunctionalSafety.Common;
-using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Common;
-using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Extensions;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.FunctionalSafetySyntaxLanguages;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.ModelTranslation;
 using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.Dfir;
 using NationalInstruments.Core;
 using UPersistence = NationalInstruments.SourceModel.Persistence;
-using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyModel.Semantic;
 using NationalInstruments.DynamicProperties;
 using NationalInstruments.MocCommon.SourceModel;
 using NationalInstruments.SourceModel;
@@ -34,7 +31,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
         /// <inheritdoc/>
         public override XName XmlElementName
         {
-            get { return XName.Get(ElementName, "http://www.vendor.example/CompactRio/FunctionalSafety/Common"); }
+            get { return XName.Get(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName); }
         }
 
         /// <summary>
@@ -42,7 +39,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
         /// </summary>
         /// <param name="elementCreateInfo">The elementCreateInfo provides appropriate information to create an instance of this class.</param>
         /// <returns>A new instance of this class.</returns>
-        [XmlParserFactoryMethod("State", "http://www.vendor.example/CompactRio/FunctionalSafety/Common")]
+        [XmlParserFactoryMethod("State", FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
         public static State Create(IElementCreateInfo elementCreateInfo)
         {
             var state = new State();
@@ -243,7 +240,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
         protected override void OnPropertyTransacted(TransactionItem item)
         {
             base.OnPropertyTransacted(item);
-            StateExtensions.ProcessUpdatingInitialState(this, item);
+            StateExtensions.ProcessUpdatingInitialState<State>(this, item);
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ using System.Xml.Linq;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Creation;
 using NationalInstruments.SourceModel.Persistence;
+using NationalInstruments.CompactRio.FunctionalSafety.Common;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SourceModel
 {
@@ -47,7 +48,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
         /// <param name="elementCreateInfo">Creation information (such as from
         /// parsing <see cref="IElementCreateInfo.Element"/>).</param>
         /// <returns>The tunnel.</returns>
-        [XmlParserFactoryMethod(ElementName, FunctionalSafetySchemaInfo.SchemaNamespaceURI)]
+        [XmlParserFactoryMethod(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
         public static StateMachineTunnel Create(
             IElementCreateInfo elementCreateInfo)
         {
@@ -58,7 +59,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
         }
 
         /// <inheritdoc/>
-        public override XName XmlElementName => XName.Get(ElementName, FunctionalSafetySchemaInfo.SchemaNamespaceURI);
+        public override XName XmlElementName => XName.Get(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName);
 
         /// <inheritdoc/>
         protected override void AddParsedComponent(Element component)

@@ -4,9 +4,6 @@ using System.Linq;
 using System.Xml.Linq;
 using ActiproSoftware.Text.Implementation;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.FunctionalSafetySyntaxLanguages;
-using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SourceModel.Persistence;
-using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.ViewModel.CompoundState;
-using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.ViewModel.StateMachineTunnel;
 using NationalInstruments.DataTypes;
 using NationalInstruments.DataTypes.PFTypes;
 using NationalInstruments.SourceModel;
@@ -393,12 +390,12 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
     {
       // The visitor's BaseCalling setting decides whether the base visit runs before or after the
       // transition visit.
-      if (visitor.BaseCalling == ElementVisitorBaseCalling.AtBeginning)
+      if (visitor.BaseCalling == ElementVisitorBaseCalling.Before)
       {
         base.AcceptVisitor(visitor);
       }
       (visitor as IStateMachineVisitor)?.VisitTransition(this);
-      if (visitor.BaseCalling == ElementVisitorBaseCalling.AtEnd)
+      if (visitor.BaseCalling == ElementVisitorBaseCalling.After)
       {
         base.AcceptVisitor(visitor);
       }

@@ -6,6 +6,7 @@ using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Editing;
 using NationalInstruments.SourceModel.Persistence;
 using NationalInstruments.Search;
+using NationalInstruments.CompactRio.FunctionalSafety.Common;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SourceModel
 {
@@ -34,7 +35,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
         /// <param name="elementCreateInfo">Creation information (such as from
         /// parsing <see cref="IElementCreateInfo.Element"/>).</param>
         /// <returns>The transition guard.</returns>
-        [XmlParserFactoryMethod(ElementName, FunctionalSafetySchemaInfo.SchemaNamespaceURI)]
+        [XmlParserFactoryMethod(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
         public static TransitionCondition Create(IElementCreateInfo elementCreateInfo)
         {
             TransitionCondition tnel = new TransitionCondition();
@@ -43,7 +44,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
         }
 
         /// <inheritdoc />
-        public override XName XmlElementName => XName.Get(ElementName, FunctionalSafetySchemaInfo.SchemaNamespaceURI);
+        public override XName XmlElementName => XName.Get(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName);
 
         /// <inheritdoc />
         protected override TransactionHints TextTransactionHint => TransactionHints.Semantic;

@@ -2,6 +2,7 @@ using System.Xml.Linq;
 using NationalInstruments.DynamicProperties;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
+using NationalInstruments.CompactRio.FunctionalSafety.Common;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SourceModel
 {
@@ -60,7 +61,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
         {
             // The element name and namespace must match the XmlParserFactoryMethod attribute on
             // Create, or saved files will not load back.
-            get { return XName.Get(ElementName, FunctionalSafetySchemaInfo.SchemaNamespaceURI); }
+            get { return XName.Get(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName); }
         }
 
         /// <summary>
@@ -69,7 +70,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
         /// <param name="elementCreateInfo">Creation information (such as from
         /// parsing <see cref="IElementCreateInfo.Element"/>).</param>
         /// <returns>The transition information.</returns>
-        [XmlParserFactoryMethod(ElementName, FunctionalSafetySchemaInfo.SchemaNamespaceURI)]
+        [XmlParserFactoryMethod(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
         public static TransitionPersistenceInformation Create(
             IElementCreateInfo elementCreateInfo)
         {

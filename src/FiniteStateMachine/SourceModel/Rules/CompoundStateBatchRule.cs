@@ -1,6 +1,4 @@
 using System.Linq;
-using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.ViewModel;
-using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.ViewModel.CompoundState;
 using NationalInstruments.Core;
 using NationalInstruments.SourceModel;
 

@@ -1,5 +1,4 @@
 using System.Linq;
-using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.ViewModel;
 using NationalInstruments.SourceModel;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SourceModel.Rules

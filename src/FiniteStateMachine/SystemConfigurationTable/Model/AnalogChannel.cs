@@ -13,6 +13,7 @@ using NationalInstruments.DynamicProperties;
 using NationalInstruments.Dfir;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
+using NationalInstruments.CompactRio.FunctionalSafety.Common;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model
 {
@@ -30,7 +31,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         private const string ElementName = "AnalogInputChannel";
 
         /// <inheritdoc/>
-        public override XName XmlElementName { get { return XName.Get(ElementName, FunctionalSafetyConstants.Namespace); } }
+        public override XName XmlElementName { get { return XName.Get(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName); } }
 
         /// <summary>
         /// This is a creation method that can be found by the xml file parser after it gets
@@ -39,7 +40,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         /// </summary>
         /// <param name="elementCreateInfo">Information used in create methods for getting namespaces and more with the parsing content</param>
         /// <returns>A new instance of an Analog Channel</returns>
-        [XmlParserFactoryMethod( ElementName, FunctionalSafetyConstants.Namespace )]
+        [XmlParserFactoryMethod( ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName )]
         public static AnalogChannel Create( IElementCreateInfo elementCreateInfo )
         {
             // The instance comes from the host so it is wired into the framework before Init reads

@@ -9,6 +9,7 @@ using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemC
 using NationalInstruments.Controls.Tables.Model;
 using Resources = NationalInstruments.CompactRio.FunctionalSafety.Resources.LocalizedStrings;
 using NationalInstruments.Core;
+using NationalInstruments.CompactRio.FunctionalSafety.Common;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model
 {
@@ -180,7 +181,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         {
             // Columns are keyed by XName in the functional safety namespace. The visible name is
             // only the localized header.
-            return new DataColumn(XName.Get(columnName, Namespaces.FunctionalSafetyXmlNamespace), visibleName, type, isReadOnly);
+            return new DataColumn(XName.Get(columnName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName), visibleName, type, isReadOnly);
         }
         #endregion
 

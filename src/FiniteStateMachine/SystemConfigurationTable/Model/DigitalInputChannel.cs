@@ -7,7 +7,6 @@ using Newtonsoft.Json;
 using NationalInstruments.Controls.Tables.Model;
 using NationalInstruments.Core;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SourceModel;
-using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.ViewModel;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model.Configurations;
 using NationalInstruments.Dfir;
 using NationalInstruments.DynamicProperties;
@@ -17,6 +16,7 @@ using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
 using NationalInstruments.SCTCommon;
 using System.Reflection;
+using NationalInstruments.CompactRio.FunctionalSafety.Common;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model
 {
@@ -33,13 +33,13 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
 		/// The XML element name to be serialized.
 		/// Override this in any subclass with the desired element name.
 		/// </summary>
-		public override XName XmlElementName { get { return XName.Get(ElementName, FSTablesPanel.CommonNamespace); } }
+		public override XName XmlElementName { get { return XName.Get(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName); } }
 
 		/// <summary>
 		/// Creates a new DigitalInputChannel instance. Invoked by the deserializer.
 		/// </summary>
 		/// <param name="elementCreateInfo">Specifies the paramters to create the new element</param>
-		[XmlParserFactoryMethod(ElementName, FSTablesPanel.CommonNamespace)]
+		[XmlParserFactoryMethod(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
 		public static DigitalInputChannel Create(IElementCreateInfo elementCreateInfo)
 		{
 			// The host builds the instance with the parameterless constructor, so name and channel

@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using NationalInstruments.Controls.Tables.Model;
 using NationalInstruments.Core;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SourceModel;
-using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.ViewModel;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model.Configurations;
 using NationalInstruments.Dfir;
 using NationalInstruments.DynamicProperties;
@@ -17,6 +16,7 @@ using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.J
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
 using NationalInstruments.SCTCommon;
+using NationalInstruments.CompactRio.FunctionalSafety.Common;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model
 {
@@ -32,13 +32,13 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
 		/// <summary>
 		/// The XML element name to be serialized.
 		/// </summary>
-		public override XName XmlElementName { get { return XName.Get(ElementName, FSTablesPanel.CommonNamespace); } }
+		public override XName XmlElementName { get { return XName.Get(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName); } }
 
 		/// <summary>
 		/// Creates a new DigitalOutputChannel instance. Invoked by the deserializer.
 		/// </summary>
 		/// <param name="elementCreateInfo">Specifies the paramters to create the new element</param>
-		[XmlParserFactoryMethod(ElementName, FSTablesPanel.CommonNamespace)]
+		[XmlParserFactoryMethod(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
 		public static DigitalOutputChannel Create(IElementCreateInfo elementCreateInfo)
 		{
 			var returnValue = elementCreateInfo.Host.CreateInstance<DigitalOutputChannel>();

@@ -170,14 +170,14 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
             var channelVisitor = visitor as IChannelVisitor;
             if( channelVisitor != null )
             {
-                if( channelVisitor.BaseCalling == ElementVisitorBaseCalling.BeforeVisitElement )
+                if( channelVisitor.BaseCalling == ElementVisitorBaseCalling.Before )
                 {
                     base.AcceptVisitor( visitor );
                 }
 
                 channelVisitor.VisitChannel( this );
 
-                if( channelVisitor.BaseCalling == ElementVisitorBaseCalling.AfterVisitElement )
+                if( channelVisitor.BaseCalling == ElementVisitorBaseCalling.After )
                 {
                     base.AcceptVisitor( visitor );
                 }

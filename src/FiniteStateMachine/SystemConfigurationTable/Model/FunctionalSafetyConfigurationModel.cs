@@ -18,7 +18,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
     public class FunctionalSafetyConfigurationModel : Content
     {
 
-        SourceModel.OwnerComponentCollection _components;
+        NationalInstruments.SourceModel.OwnerComponentCollection _components;
         private const string ElementName = "FunctionalSafetyConfigurationModel";
         /// <summary>
         /// The xml element name of the current object
@@ -28,7 +28,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         {
             get
             {
-                return XName.Get(ElementName, Constants.FunctionalSafetyXmlNamespace);
+                return XName.Get(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName);
             }
         }
 
@@ -77,7 +77,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         /// </summary>
         /// <param name="elementCreateInfo">The xml element info.</param>
         /// <returns>Returns safety model configuration</returns>
-        [XmlParserFactoryMethod(ElementName, Constants.FunctionalSafetyXmlNamespace)]
+        [XmlParserFactoryMethod(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
         public static FunctionalSafetyConfigurationModel Create(IElementCreateInfo elementCreateInfo)
         {
             var model = new FunctionalSafetyConfigurationModel();
@@ -119,7 +119,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
             get
             {
                 // The collection is created lazily on first access and cached for later reads.
-                return _components ?? (_components = new SourceModel.OwnerComponentCollection(this));
+                return _components ?? (_components = new NationalInstruments.SourceModel.OwnerComponentCollection(this));
             }
         }
 
@@ -139,14 +139,14 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
             // VisitConfigurationModel is called.
             if (visitor is IChannelVisitor channelVisitor)
             {
-                if (channelVisitor.BaseCalling == ElementVisitorBaseCalling.BeforeCallingDerived)
+                if (channelVisitor.BaseCalling == ElementVisitorBaseCalling.Before)
                 {
                     base.AcceptVisitor(visitor);
                 }
 
                 channelVisitor.VisitConfigurationModel(this);
 
-                if (channelVisitor.BaseCalling == ElementVisitorBaseCalling.AfterCallingDerived)
+                if (channelVisitor.BaseCalling == ElementVisitorBaseCalling.After)
                 {
                     base.AcceptVisitor(visitor);
                 }

@@ -448,7 +448,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
             if (vis != null)
             {
                 // if we haven't called base visitAcceptor for this element yet, and our visitor has set this flag, then call it
-                if (vis.BaseCalling == ElementVisitorBaseCalling.BaseCallFirst)
+                if (vis.BaseCalling == ElementVisitorBaseCalling.Before)
                 {
                     base.AcceptVisitor(visitor);
                 }
@@ -457,7 +457,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
                 vis.VisitIOChannel(this);
 
                 // if we haven't called base visitAcceptor for this element yet, and our visitor has set this flag, then call it
-                if (vis.BaseCalling == ElementVisitorBaseCalling.BaseCallAfter)
+                if (vis.BaseCalling == ElementVisitorBaseCalling.After)
                 {
                     base.AcceptVisitor(visitor);
                 }

@@ -14,6 +14,7 @@ using NationalInstruments.SourceModel.Persistence;
 using System.Xml.Linq;
 using NationalInstruments.Core;
 using NationalInstruments.Dfir.SourceModel;
+using NationalInstruments.CompactRio.FunctionalSafety.Common;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model
 {
@@ -26,7 +27,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         private const string ElementName = "UserLED0Channel";
         public override XName XmlElementName
         {
-            get { return XName.Get(ElementName, Namespaces.FunctionalSafetyXmlNamespace); }
+            get { return XName.Get(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName); }
         }
 
         public UserLEDChannel(string moduleAlias, int channelNumber) : base (moduleAlias, channelNumber)
@@ -66,7 +67,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
             get { return LocalizationHelpers.NotLocalized("UserLED0"); }
         }
 
-        [XmlParserFactoryMethod(ElementName, Namespaces.FunctionalSafetyXmlNamespace)]
+        [XmlParserFactoryMethod(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
         public new static UserLEDChannel Create(IElementCreateInfo elementCreateInfo)
         {
             var obj = elementCreateInfo.Host.CreateInstance<UserLEDChannel>();

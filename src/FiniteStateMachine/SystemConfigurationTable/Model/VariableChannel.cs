@@ -9,9 +9,9 @@ using NationalInstruments.SourceModel.Persistence;
 using Resources = NationalInstruments.CompactRio.FunctionalSafety.Resources.LocalizedStrings;
 using System.Globalization;
 using NationalInstruments.Core;
-using NationalInstruments.CompactRio.FunctionalSafety.Validations;
 using NationalInstruments.Dfir;
 using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.Dfir;
+using NationalInstruments.CompactRio.FunctionalSafety.Common;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model
 {
@@ -24,7 +24,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         private const string ElementName = "VariableChannel";
         public override XName XmlElementName
         {
-            get { return XName.Get(ElementName, Namespaces.FunctionalSafetyXmlNamespace); }
+            get { return XName.Get(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName); }
         }
 
         /// <summary>
@@ -39,7 +39,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
             return TransactionHints.Semantic | TransactionHints.Visual;
         }
 
-        [XmlParserFactoryMethod(ElementName, Namespaces.FunctionalSafetyXmlNamespace)]
+        [XmlParserFactoryMethod(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
         public new static VariableChannel Create(IElementCreateInfo elementCreateInfo)
         {
             // The instance is created through the host and initialized from the create info, so

@@ -5,6 +5,7 @@ using NationalInstruments.Controls.Tables.Model;
 using NationalInstruments.Controls.Tables.Model.Columns;
 using NationalInstruments.Core;
 using NationalInstruments.SourceModel.Persistence;
+using NationalInstruments.CompactRio.FunctionalSafety.Common;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model.Columns
 {
@@ -20,7 +21,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         /// </summary>
         internal RsiNameDataColumn()
             : base(
-                XName.Get("Rsi_Name", "http://www.vendor.example/CompactRio/FunctionalSafety/Common"),
+                XName.Get("Rsi_Name", FunctionalSafetyNamespaceSchema.ParsableNamespaceName),
                 LocalizedStrings.ColumnManager_Hardware_Name,
                 typeof(string),
                 true)

@@ -9,6 +9,7 @@ using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model.FaultsAndWarnings;
 using NationalInstruments.CompactRio.FunctionalSafety.Resources;
+using NationalInstruments.CompactRio.FunctionalSafety.Common;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model.Configurations
 {
@@ -46,7 +47,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         /// Used internally when saving state of sub-element types. This is also used publicly via the XmlElementNameAttribute instance.
         /// </summary>
         /// <overloads>Used internally when saving state of sub-element types. This is also used publicly via the <see cref="XmlElementNameAttribute"/> instance.</overloads>
-        public override XName XmlElementName => XName.Get(ElementName, "http://www.vendor.example/CompactRio/FunctionalSafety/Common");
+        public override XName XmlElementName => XName.Get(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName);
 
         /// <summary>
         /// Initializes a new instance of the <see cref="AnalogChannelConfiguration"/> class.
@@ -247,7 +248,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         /// Used internally when saving state of sub-element types. This is also used publicly via the XmlElementNameAttribute instance.
         /// </summary>
         /// <overloads>Used internally when saving state of sub-element types. This is also used publicly via the <see cref="XmlElementNameAttribute"/> instance.</overloads>
-        public override XName XmlElementName => XName.Get(ElementName, "http://www.vendor.example/CompactRio/FunctionalSafety/Common");
+        public override XName XmlElementName => XName.Get(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName);
 
         /// <inheritdoc />
         public override string JsonName => "single1oo1";
@@ -257,7 +258,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         /// </summary>
         /// <param name="elementCreateInfo">The element create info.</param>
         /// <returns>The SingleAnalogInputConfiguration.</returns>
-        [XmlParserFactoryMethod(ElementName, "http://www.vendor.example/CompactRio/FunctionalSafety/Common")]
+        [XmlParserFactoryMethod(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
         public static SingleAnalogInputConfiguration Create(IElementCreateInfo elementCreateInfo)
         {
             var singleAinConfiguration = elementCreateInfo.Host.CreateInstance<SingleAnalogInputConfiguration>();
@@ -291,7 +292,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         /// Used internally when saving state of sub-element types. This is also used publicly via the XmlElementNameAttribute instance.
         /// </summary>
         /// <overloads>Used internally when saving state of sub-element types. This is also used publicly via the <see cref="XmlElementNameAttribute"/> instance.</overloads>
-        public override XName XmlElementName => XName.Get(ElementName, "http://www.vendor.example/CompactRio/FunctionalSafety/Common");
+        public override XName XmlElementName => XName.Get(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName);
 
         /// <inheritdoc />
         public override string JsonName => "dual1oo2";
@@ -301,7 +302,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         /// </summary>
         /// <param name="elementCreateInfo">The element create info.</param>
         /// <returns>The DualAnalogInputConfiguration.</returns>
-        [XmlParserFactoryMethod(ElementName, "http://www.vendor.example/CompactRio/FunctionalSafety/Common")]
+        [XmlParserFactoryMethod(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
         public static DualAnalogInputConfiguration Create(IElementCreateInfo elementCreateInfo)
         {
             var dualAinConfiguration = elementCreateInfo.Host.CreateInstance<DualAnalogInputConfiguration>();
@@ -335,7 +336,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         /// Used internally when saving state of sub-element types. This is also used publicly via the XmlElementNameAttribute instance.
         /// </summary>
         /// <overloads>Used internally when saving state of sub-element types. This is also used publicly via the <see cref="XmlElementNameAttribute"/> instance.</overloads>
-        public override XName XmlElementName => XName.Get(ElementName, "http://www.vendor.example/CompactRio/FunctionalSafety/Common");
+        public override XName XmlElementName => XName.Get(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName);
 
         /// <inheritdoc />
         public override string JsonName => "triple2oo3";
@@ -345,7 +346,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         /// </summary>
         /// <param name="elementCreateInfo">The element create info.</param>
         /// <returns>The TripleAnalogInputConfiguration.</returns>
-        [XmlParserFactoryMethod(ElementName, "http://www.vendor.example/CompactRio/FunctionalSafety/Common")]
+        [XmlParserFactoryMethod(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
         public static TripleAnalogInputConfiguration Create(IElementCreateInfo elementCreateInfo)
         {
             var tripleAinConfiguration = elementCreateInfo.Host.CreateInstance<TripleAnalogInputConfiguration>();

@@ -7,6 +7,7 @@ using NationalInstruments.Core;
 using NationalInstruments.DynamicProperties;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
+using NationalInstruments.CompactRio.FunctionalSafety.Common;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model.Configurations
 {
@@ -22,13 +23,13 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         private const string ElementName = "BasicDigitalInputConfiguration";
 
         ///<inheritdoc/>
-        public override XName XmlElementName { get { return XName.Get(ElementName, Schema.FunctionalSafetyConfigurableNamespace); } }
+        public override XName XmlElementName { get { return XName.Get(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName); } }
 
         /// <summary>
         /// Static builder function for 
         /// <see cref="BasicDigitalInputConfiguration"/>.
         /// </summary>
-        [XmlParserFactoryMethod(ElementName, Schema.FunctionalSafetyConfigurableNamespace)]
+        [XmlParserFactoryMethod(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
         public static BasicDigitalInputConfiguration Create(IElementCreateInfo elementCreateInfo)
         {
             var configuration = elementCreateInfo.Host.CreateInstance<BasicDigitalInputConfiguration>();
@@ -91,7 +92,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         private const string ElementName = "BasicDigitalOutputConfiguration";
 
         ///<inheritdoc/>
-        public override XName XmlElementName { get { return XName.Get(ElementName, Schema.FunctionalSafetyConfigurableNamespace); } }
+        public override XName XmlElementName { get { return XName.Get(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName); } }
 
         /// <summary>
         /// Weight of the channel.
@@ -127,7 +128,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         /// Static builder function for 
         /// <see cref="BasicDigitalOutputConfiguration"/>.
         /// </summary>
-        [XmlParserFactoryMethod(ElementName, Schema.FunctionalSafetyConfigurableNamespace)]
+        [XmlParserFactoryMethod(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
         public static BasicDigitalOutputConfiguration Create(IElementCreateInfo elementCreateInfo)
         {
             var configuration = elementCreateInfo.Host.CreateInstance<BasicDigitalOutputConfiguration>();
@@ -164,13 +165,13 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         private const string ElementName = "DualInputTestPulseConfiguration";
 
         ///<inheritdoc/>
-        public override XName XmlElementName { get { return XName.Get(ElementName, Schema.FunctionalSafetyConfigurableNamespace); } }
+        public override XName XmlElementName { get { return XName.Get(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName); } }
 
         /// <summary>
         /// Static builder function for 
         /// <see cref="DualInputTestPulseConfiguration"/>.
         /// </summary>
-        [XmlParserFactoryMethod(ElementName, Schema.FunctionalSafetyConfigurableNamespace)]
+        [XmlParserFactoryMethod(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
         public static DualInputTestPulseConfiguration Create(IElementCreateInfo elementCreateInfo)
         {
             var configuration = elementCreateInfo.Host.CreateInstance<DualInputTestPulseConfiguration>();
@@ -282,13 +283,13 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         private const string ElementName = "DualInputConfiguration";
 
         ///<inheritdoc/>
-        public override XName XmlElementName { get { return XName.Get(ElementName, Schema.FunctionalSafetyConfigurableNamespace); } }
+        public override XName XmlElementName { get { return XName.Get(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName); } }
 
         /// <summary>
         /// Static builder function for 
         /// <see cref="DualInputConfiguration"/>.
         /// </summary>
-        [XmlParserFactoryMethod(ElementName, Schema.FunctionalSafetyConfigurableNamespace)]
+        [XmlParserFactoryMethod(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
         public static DualInputConfiguration Create(IElementCreateInfo elementCreateInfo)
         {
             var configuration = elementCreateInfo.Host.CreateInstance<DualInputConfiguration>();
@@ -396,7 +397,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         /// Static builder function for 
         /// <see cref="DualOutputConfiguration"/>.
         /// </summary>
-        [XmlParserFactoryMethod(ElementName, Schema.FunctionalSafetyConfigurableNamespace)]
+        [XmlParserFactoryMethod(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
         public static DualOutputConfiguration Create(IElementCreateInfo elementCreateInfo)
         {
             var configuration = elementCreateInfo.Host.CreateInstance<DualOutputConfiguration>();
@@ -405,7 +406,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         }
 
         ///<inheritdoc/>
-        public override XName XmlElementName { get { return XName.Get(ElementName, Schema.FunctionalSafetyConfigurableNamespace); } }
+        public override XName XmlElementName { get { return XName.Get(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName); } }
 
         /// <summary>
         /// Weight of the channel.
@@ -483,7 +484,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         /// Static builder function for 
         /// <see cref="DualOutputTestPulseInternalConfiguration"/>.
         /// </summary>
-        [XmlParserFactoryMethod(ElementName, Schema.FunctionalSafetyConfigurableNamespace)]
+        [XmlParserFactoryMethod(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
         public static DualOutputTestPulseInternalConfiguration Create(IElementCreateInfo elementCreateInfo)
         {
             var configuration = elementCreateInfo.Host.CreateInstance<DualOutputTestPulseInternalConfiguration>();
@@ -492,7 +493,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         }
 
         ///<inheritdoc/>
-        public override XName XmlElementName { get { return XName.Get(ElementName, Schema.FunctionalSafetyConfigurableNamespace); } }
+        public override XName XmlElementName { get { return XName.Get(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName); } }
 
         /// <summary>
         /// Weight of the channel.

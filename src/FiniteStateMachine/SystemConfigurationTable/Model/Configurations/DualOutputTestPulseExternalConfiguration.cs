@@ -7,6 +7,7 @@ using NationalInstruments.CompactRio.FunctionalSafety.Resources;
 using NationalInstruments.DynamicProperties;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
+using NationalInstruments.CompactRio.FunctionalSafety.Common;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model.Configurations
 {
@@ -21,7 +22,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         /// back from existing files.
         /// </summary>
         private const string ElementName = "DualOutputTestPulseExternalConfiguration";
-        private const string XmlNamespace = "http://www.vendor.example/CompactRio/FunctionalSafety/Common";
+        private const string XmlNamespace = FunctionalSafetyNamespaceSchema.ParsableNamespaceName;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="DualOutputTestPulseExternalConfiguration"/> class.

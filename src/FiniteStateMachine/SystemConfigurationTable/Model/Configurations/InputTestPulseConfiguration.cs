@@ -7,6 +7,7 @@ using NationalInstruments.CompactRio.FunctionalSafety.Resources;
 using NationalInstruments.DynamicProperties;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
+using NationalInstruments.CompactRio.FunctionalSafety.Common;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model.Configurations
 {
@@ -20,7 +21,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         /// stay unchanged for existing files to load.
         /// </summary>
         private const string ElementName = "InputTestPulseConfiguration";
-        private const string XmlNamespace = "http://www.vendor.example/CompactRio/FunctionalSafety/Common";
+        private const string XmlNamespace = FunctionalSafetyNamespaceSchema.ParsableNamespaceName;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="InputTestPulseConfiguration"/> class.

@@ -2,6 +2,7 @@ using System.Xml.Linq;
 using NationalInstruments.CompactRio.FunctionalSafety.Resources;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
+using NationalInstruments.CompactRio.FunctionalSafety.Common;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model.Configurations
 {
@@ -17,13 +18,13 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         private const string ElementName = "UnusedConfiguration";
 
         ///<inheritdoc/>
-        public override XName XmlElementName { get { return XName.Get(ElementName, Schema.FunctionalSafetyConfigurableNamespace); } }
+        public override XName XmlElementName { get { return XName.Get(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName); } }
 
         /// <summary>
         /// Static builder function for 
         /// <see cref="UnusedConfiguration"/>.
         /// </summary>
-        [XmlParserFactoryMethod(ElementName, Schema.FunctionalSafetyConfigurableNamespace)]
+        [XmlParserFactoryMethod(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
         public static UnusedConfiguration Create(IElementCreateInfo elementCreateInfo)
         {
             // Instances are created through the host rather than with new, then initialised from

@@ -5,6 +5,7 @@ using NationalInstruments.CompactRio.FunctionalSafety.Resources;
 using NationalInstruments.DynamicProperties;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
+using NationalInstruments.CompactRio.FunctionalSafety.Common;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model.Configurations
 {
@@ -22,14 +23,14 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         /// Used internally when saving state of sub-element types. This is also used publicly via the XmlElementNameAttribute instance.
         /// </summary>
         /// <overloads>Used internally when saving state of sub-element types. This is also used publicly via the <see cref="XmlElementNameAttribute"/> instance.</overloads>
-        public override XName XmlElementName => XName.Get(ElementName, "http://www.vendor.example/CompactRio/FunctionalSafety/Common");
+        public override XName XmlElementName => XName.Get(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName);
 
         /// <summary>
         /// This method is referenced using an attribute from the Get XmlParserInfo method.
         /// </summary>
         /// <param name="elementCreateInfo">The element create info.</param>
         /// <returns>The UserLEDConfiguration.</returns>
-        [XmlParserFactoryMethod(ElementName, "http://www.vendor.example/CompactRio/FunctionalSafety/Common")]
+        [XmlParserFactoryMethod(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
         public static UserLEDConfiguration Create(IElementCreateInfo elementCreateInfo)
         {
             // The instance is created through the host and then initialized from the parsed
