@@ -6,7 +6,6 @@ using NationalInstruments.CompactRio.FunctionalSafety.Common;
 using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler;
 using NationalInstruments.ExecutionFramework;
 using NationalInstruments.Linking;
-using NationalInstruments.MocCommon;
 using NationalInstruments.MocCommon.SourceModel;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Envoys;

@@ -220,7 +220,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
             return new List<string>();
         }
 
-        public override Task TargetCheckNodeAsync(Node targetDfirNode)
+        public override Task TargetCheckNodeAsync(NationalInstruments.Dfir.Node targetDfirNode)
         {
             return AsyncHelpers.CompletedTask;
         }

@@ -99,9 +99,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
     /// </summary>
     public static readonly PropertySymbol FaultLatchTimePropertySymbol = Element.ExposeStaticProperty<FiniteStateMachineDefinition>(FaultLatchTimeProperty,
       obj => obj.FaultLatchTime,
-      (obj, value) => obj.FaultLatchTime = (long)value,
+      (obj, value) => obj.FaultLatchTime = System.Convert.ToInt64(value, System.Globalization.CultureInfo.InvariantCulture),
       PropertySerializers.LongSerializer,
-      defaultValue: 61L);
+      defaultValue: 61);
 
     /// <summary>
     /// Clipboard data identifier for copy and paste for Safety State Machine.
@@ -378,7 +378,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
     /// </summary>
     /// <param name="diagram">The state machine diagram.</param>
     /// <returns>DFIR node.</returns>
-    internal ProgramInfoNode CreateDfirNode(Diagram diagram)
+    internal ProgramInfoNode CreateDfirNode(Dfir.Diagram diagram)
     {
       // only update the diagram build number when something has been changed and
       // when the build number has not been updated before

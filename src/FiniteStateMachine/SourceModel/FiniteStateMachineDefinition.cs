@@ -7,11 +7,11 @@ using NationalInstruments.CompactRio.FunctionalSafety.Common.SourceModel;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Compiler;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Editor;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model;
-using NationalInstruments.MocCommon;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Envoys;
 using NationalInstruments.SourceModel.Persistence;
 using NationalInstruments.VI.SourceModel;
+using Direction = NationalInstruments.SourceModel.Direction;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SourceModel
 {

@@ -15,7 +15,6 @@ using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemC
 using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.Dfir;
 using NationalInstruments.Dfir;
 using NationalInstruments.DynamicProperties;
-using NationalInstruments.MocCommon;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
 
@@ -338,7 +337,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
         /// Creates the DFIR node.
         /// </summary>
         /// <param name="dfirDiagram">The diagram DFIR node.</param>
-        internal ParallelStateMachineNode CreateDfirNode(Diagram dfirDiagram)
+        internal ParallelStateMachineNode CreateDfirNode(Dfir.Diagram dfirDiagram)
         {
             // The DFIR node receives the same sorted default signal text and name shown in the
             // editor.

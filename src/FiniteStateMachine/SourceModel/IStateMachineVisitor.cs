@@ -1,4 +1,3 @@
-using NationalInstruments.MocCommon;
 using NationalInstruments.SourceModel;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SourceModel

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using NationalInstruments.SourceModel;
-using NationalInstruments.SourceModel.Creation;
 using NationalInstruments.SourceModel.Persistence;
 using NationalInstruments.CompactRio.FunctionalSafety.Common;
 

@@ -5,7 +5,6 @@ using System.Xml.Linq;
 using ActiproSoftware.Text.Implementation;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.FunctionalSafetySyntaxLanguages;
 using NationalInstruments.DataTypes;
-using NationalInstruments.DataTypes.PFTypes;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
 

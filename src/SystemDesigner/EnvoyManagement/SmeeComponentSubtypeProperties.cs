@@ -1,7 +1,6 @@
 using NationalInstruments.Core;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
-using NationalInstruments.SourceModel.Validation;
 using NationalInstruments.ComponentEditor.SourceModel;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.SystemDesigner.EnvoyManagement

@@ -261,7 +261,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         }
 
         /// <inheritdoc />
-        public override Node CreateDfirNode( Diagram dfirDiagram )
+        public override Dfir.Node CreateDfirNode( Dfir.Diagram dfirDiagram )
         {
             // The node is named after the channel and carries its number; its settings travel in
             // the JSON configuration set below.

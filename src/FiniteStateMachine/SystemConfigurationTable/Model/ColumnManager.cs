@@ -7,12 +7,12 @@ using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemC
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model.Configurations.Faults;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model.Configurations.Warnings;
 using NationalInstruments.Controls.Tables.Model;
-using Resources = NationalInstruments.CompactRio.FunctionalSafety.Resources.LocalizedStrings;
 using NationalInstruments.Core;
 using NationalInstruments.CompactRio.FunctionalSafety.Common;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model
 {
+    using Resources = NationalInstruments.CompactRio.FunctionalSafety.Resources.LocalizedStrings;
     /// <summary>
     /// Shared column definitions and the per-channel-kind column orders for the configuration
     /// table.

@@ -14,7 +14,6 @@ using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.D
 using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.JSON;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
-using NationalInstruments.SCTCommon;
 using System.Reflection;
 using NationalInstruments.CompactRio.FunctionalSafety.Common;
 
@@ -165,7 +164,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
 		/// </summary>
 		/// <param name="dfirDiagram"></param>
 		/// <returns></returns>
-		public override Node CreateDfirNode(Diagram dfirDiagram)
+		public override Dfir.Node CreateDfirNode(Dfir.Diagram dfirDiagram)
 		{
 			DigitalInputNode parentNode = new DigitalInputNode(dfirDiagram, this.Name, this.ChannelNumber);
 

@@ -15,7 +15,6 @@ using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.D
 using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.JSON;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
-using NationalInstruments.SCTCommon;
 using NationalInstruments.CompactRio.FunctionalSafety.Common;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model
@@ -240,7 +239,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
 		/// </summary>
 		/// <param name="dfirDiagram"></param>
 		/// <returns></returns>
-		public override Node CreateDfirNode(Diagram dfirDiagram)
+		public override Dfir.Node CreateDfirNode(Dfir.Diagram dfirDiagram)
 		{
 			DigitalOutputNode parentNode = new DigitalOutputNode(dfirDiagram, this.Name, this.ChannelNumber);
 

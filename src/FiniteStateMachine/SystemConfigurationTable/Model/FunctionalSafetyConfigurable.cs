@@ -70,7 +70,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
             get { return _components ?? ( _components = new OwnerComponentCollection( this ) ); }
         }
 
-        public abstract Node CreateDfirNode( Diagram dfirDiagram );
+        public abstract Dfir.Node CreateDfirNode( Dfir.Diagram dfirDiagram );
 
         /// <summary>
         /// Name falls back to this value when given null or empty; subclasses override it to supply

@@ -13,7 +13,6 @@ using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
 using System.Xml.Linq;
 using NationalInstruments.Core;
-using NationalInstruments.Dfir.SourceModel;
 using NationalInstruments.CompactRio.FunctionalSafety.Common;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model
@@ -80,7 +79,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         /// </summary>
         /// <param name="dfirDiagram">The diagram that owns this node.</param>
         /// <returns>The dfir node to represent this channel</returns>
-        public override Node CreateDfirNode(Diagram dfirDiagram)
+        public override Dfir.Node CreateDfirNode(Dfir.Diagram dfirDiagram)
         {
             var dfirNode = new UserLEDNode(dfirDiagram, Name, ChannelNumber);
             // Each required parameter is written as its symbol name mapped to its value's

@@ -6,7 +6,6 @@ using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemC
 using NationalInstruments.DynamicProperties;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
-using Resources = NationalInstruments.CompactRio.FunctionalSafety.Resources.LocalizedStrings;
 using System.Globalization;
 using NationalInstruments.Core;
 using NationalInstruments.Dfir;
@@ -15,6 +14,7 @@ using NationalInstruments.CompactRio.FunctionalSafety.Common;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model
 {
+    using Resources = NationalInstruments.CompactRio.FunctionalSafety.Resources.LocalizedStrings;
     /// <summary>
     /// A configuration-table channel for a numbered variable. Its visible default name is derived
     /// from VariableNumber, so renumbering changes the default name.
@@ -89,7 +89,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
             }
         }
 
-        public override Node CreateDfirNode(Diagram dfirDiagram)
+        public override Dfir.Node CreateDfirNode(Dfir.Diagram dfirDiagram)
         {
             // The compiler node carries only the current name and variable number. The default
             // value is not passed to it here.

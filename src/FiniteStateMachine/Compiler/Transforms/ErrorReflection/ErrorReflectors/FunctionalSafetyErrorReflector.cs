@@ -28,7 +28,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Com
 
         public bool ErrorReflected { get; protected set; }
 
-        public abstract void ReflectError(Node target);
+        public abstract void ReflectError(NationalInstruments.Dfir.Node target);
 
         protected virtual string ProcessErrorLocation(string locationIn)
         {
