@@ -26,9 +26,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.Common
         public const string CurrentVersion = "6.0.0f0";
 
         /// <summary>
-        /// Never assigned, so Mutations returns null.
+        /// The mutations that upgrade files saved before their versions.
         /// </summary>
-        private readonly IXmlMutation[] _mutations;
+        private readonly IXmlMutation[] _mutations = { new OverCurrentFaultMutation(), new WireCommentToTransitionConditionMutation() };
 
         /// <summary>
         /// Initializes a new instance of the <see cref="FunctionalSafetyNamespaceSchema"/> class.
