@@ -181,7 +181,16 @@ namespace NationalInstruments.SourceModel.Persistence
             ApplyMutations(ref root, ReadVersions(root), schemas);
             var body = root.Elements().FirstOrDefault(e => e.Name != _featureSet) ?? throw new InvalidDataException("The document holds no element.");
             var context = new ParseContext(host ?? CompositionHost.Default, FindParserFactories(factoryAssemblies));
-            var result = context.Parse(body) ?? throw new InvalidDataException("No parser factory for the XML element " + body.Name + ".");
+            Element result;
+            Element.Parsing = true;
+            try
+            {
+                result = context.Parse(body) ?? throw new InvalidDataException("No parser factory for the XML element " + body.Name + ".");
+            }
+            finally
+            {
+                Element.Parsing = false;
+            }
             context.Complete(result);
             return result;
         }

@@ -140,6 +140,10 @@ namespace NationalInstruments.SourceModel
         private bool _attached;
         private static int _lastIdentifier;
 
+        /// <summary>True while the persistence parses a document: no transaction runs then, so parsed components are added untransacted.</summary>
+        [ThreadStatic]
+        internal static bool Parsing;
+
         public event PropertyChangedEventHandler PropertyChanged;
 
         public Element Owner { get; private set; }
@@ -267,7 +271,10 @@ namespace NationalInstruments.SourceModel
             component.Attach();
             var item = new OwnerComponentTransactionItem(component, oldOwner, this);
             TransactionRecruiter.Enlist(item);
-            component.OnPropertyTransacted(item);
+            if (!Parsing)
+            {
+                component.OnPropertyTransacted(item);
+            }
             component.OnOwnerChangedFromNewTransaction(oldOwner);
             component.OnEveryOwnerChangedNonTransacting(oldOwner);
             OnComponentInserted(component);
