@@ -87,15 +87,13 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Aut
 
             if (stringCurrentLine.Contains('='))
             {
-                // After removing '=' and whitespace, a line "Out1 = Hi" becomes "Out1Hi"; the trim
-                // below then strips every trailing copy of its last character, giving "Out1H".
+                // After removing '=' and whitespace, a line "Out1 = H" becomes "Out1H"; dropping its
+                // last character, the one just typed, gives "Out1".
                 string stateName = stringCurrentLine.Replace("=", string.Empty);
                 stateName = StringUtilities.RemoveAllWhiteSpace(stateName);
                 if (stateName.Length > 0)
                 {
-                    // TrimEnd removes all trailing repeats of that character, not just one, so
-                    // "Aa=bb" becomes "Aa".
-                    stateName = stateName.TrimEnd(new char[] { stateName[stateName.Length - 1] });
+                    stateName = stateName.Substring(0, stateName.Length - 1);
                 }
                 // LED names are checked first, so a name in both lists gets the LED assignments.
                 if (_ledName.Contains(stateName))

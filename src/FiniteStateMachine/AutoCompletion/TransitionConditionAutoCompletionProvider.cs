@@ -43,19 +43,19 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Aut
             {
                 return;
             }
-            // The whole document is read, not just the current line, so line breaks are turned
-            // into spaces so the backward scan treats them as word gaps.
-            string stringCurrentLine = editor.ActiveView.GetReader().Snapshot.Text;
-            stringCurrentLine = stringCurrentLine.Replace("\r\n", " ");
+            // The text up to the caret is read, across lines, so line breaks are turned into spaces
+            // so the backward scan treats them as word gaps.
+            string stringCurrentLine = editor.ActiveView.GetReader().Snapshot.Text.Substring(0, editor.Caret.Offset);
+            stringCurrentLine = stringCurrentLine.Replace('\r', ' ').Replace('\n', ' ');
             int lengthOfString = stringCurrentLine.Length;
             string partialWordTyped = string.Empty;
             bool isPartialWordOperator = false;
             // The scan walks back from the end to find the word before the one being typed and
             // decide whether it is an operator or is missing.
-            for (int i = lengthOfString - 1; i >= 0; i--)
+            for (int i = lengthOfString - 1; i >= -1; i--)
             {
                 //this is the case for determining if there is only one character typed in.
-                if (i == 0)
+                if (i == -1)
                 {
                     // A one-character document is the first typed character, so completion is
                     // allowed.
