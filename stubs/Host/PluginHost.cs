@@ -19,7 +19,7 @@ using NationalInstruments.SourceModel.Persistence;
 namespace FunctionalSafety.Host
 {
     /// <summary>The host's side of the plug-in: its composition, its documents and their compiles.</summary>
-    public sealed class PluginHost
+    public sealed partial class PluginHost
     {
         /// <summary>The keyword the module target's envoy carries.</summary>
         public const string TargetKeyword = "FunctionalSafetyModuleTarget";

@@ -12,6 +12,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.SystemDesigner.EnvoyMa
     internal class SmeeComponentSubtypeProperties : Content, IProvideComponentProperties
     {
         private const string XmlElementNameString = @"SmeeComponentSubtypeProperties";
+        public override System.Xml.Linq.XName XmlElementName => System.Xml.Linq.XName.Get(XmlElementNameString, "http://www.ni.com/CompactRio/FunctionalSafety/Common");
 
         public bool IsPersisted
         {

@@ -94,7 +94,7 @@ namespace NationalInstruments.ComponentEditor
 
 namespace NationalInstruments.TargetModel
 {
-    /// <summary>A target definition exported for the target model.</summary>
+    /// <summary>A target definition exported for the target model (every <c>Definition</c> is one).</summary>
     public interface IStandardDefinition
     {
     }

@@ -354,7 +354,7 @@ namespace NationalInstruments.SourceModel
     }
 
     /// <summary>The root of a document's model.</summary>
-    public abstract class Definition : Content, IDataItemOwner, NationalInstruments.Compiler.IReflectableModel
+    public abstract class Definition : Content, IDataItemOwner, NationalInstruments.Compiler.IReflectableModel, NationalInstruments.TargetModel.IStandardDefinition
     {
         private IWiringBehavior _wiringBehavior;
 

@@ -216,13 +216,16 @@ namespace NationalInstruments.SystemModel
         /// <summary>Envoy binding services by (software kind, target kind).</summary>
         public IDictionary<Tuple<Type, Type>, object> EnvoyBindingServices { get; } = new Dictionary<Tuple<Type, Type>, object>();
 
+        /// <summary>Where the host takes the kind of a type from (its exported kind); unset, a new instance.</summary>
+        public Func<Type, object> KindSource { get; set; }
+
         public void RegisterService<TService, TKind>(TService service) => Services[Tuple.Create(typeof(TService), typeof(TKind))] = service;
 
         public TKind GetKind<TKind>()
         {
             if (!_kinds.TryGetValue(typeof(TKind), out var kind))
             {
-                _kinds[typeof(TKind)] = kind = Activator.CreateInstance(typeof(TKind), nonPublic: true);
+                _kinds[typeof(TKind)] = kind = KindSource?.Invoke(typeof(TKind)) ?? Activator.CreateInstance(typeof(TKind), nonPublic: true);
             }
 
             return (TKind)kind;
