@@ -263,16 +263,15 @@ static char *join(const char *a, const char *b)
     return s;
 }
 
-/* One state machine or state; loc is its location: "/<machine>" or "/<machine>/<state path>". */
-static void walk(C *c, const J *node, const char *loc)
+/* One state machine or state; loc is its location: "/<machine>" or "/<machine>/<state path>".
+ * The initial state check is made on state machines only (machine != 0). */
+static void walk(C *c, const J *node, const char *loc, int machine)
 {
     B text = { 0 };
     J *subs = get(node, "substates"), *trans = get(node, "transitions");
     if (subs && subs->t == J_ARR && subs->n > 0) {
         const char *initial = gets_(node, "initial_state");
-        int has_initial = initial && *initial;
-        for (int i = 0; i < subs->n && !has_initial; i++) has_initial = get(subs->v[i], "initial_state") && get(subs->v[i], "initial_state")->t == J_TRUE;
-        if (!has_initial) {
+        if (machine && !(initial && *initial)) {
             bputs(&text, "No initial state in "); bputs(&text, loc);
             adderr(c, E_NO_INITIAL, text.p, loc, NULL);
         }
@@ -292,7 +291,7 @@ static void walk(C *c, const J *node, const char *loc)
                 bputs(&text, "State name used more than once: "); bputs(&text, name);
                 adderr(c, E_NAME_REUSED, text.p, path, NULL);
             }
-            walk(c, s, path);
+            walk(c, s, path, 0);
             free(path);
         }
     }
@@ -372,7 +371,7 @@ EXPORT int CompileFromFile(const char *json, const char *bin, const char *report
         const char *name = gets_(m, "name");
         char *loc = join("", name ? name : "");
         c.machines++;
-        walk(&c, m, loc);
+        walk(&c, m, loc, 1);
         free(loc);
     }
 
