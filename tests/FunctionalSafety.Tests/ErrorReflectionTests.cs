@@ -1,0 +1,184 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using FunctionalSafety.Host;
+using NationalInstruments.CompactRio.FunctionalSafety.Common;
+using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Compiler;
+using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Compiler.Transforms;
+using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Compiler.Transforms.ErrorReflection;
+using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SourceModel;
+using NationalInstruments.Compiler;
+using NationalInstruments.SourceModel;
+using Xunit;
+
+namespace FunctionalSafety.Tests
+{
+    /// <summary>
+    /// A document opened in a fresh temp directory: machine 1 with states A (initial) and B, a transition
+    /// A -> B with condition "go", and a compound state C holding D.
+    /// </summary>
+    internal sealed class SmeeTestDocument
+    {
+        public SmeeTestDocument(SafetyModuleType moduleType = SafetyModuleType.NI9351)
+        {
+            Directory = Path.Combine(Path.GetTempPath(), "fs-smee-" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(Directory);
+            Definition = (FiniteStateMachineDefinition)Host.CreateDocument();
+            Definition.SetModuleType(moduleType);
+            Host.Open(Definition, Path.Combine(Directory, "P.fsp"));
+            Machine = Definition.RootDiagramsInUse.First();
+            A = AddState(Machine, "A");
+            B = AddState(Machine, "B");
+            C = CompoundState.Create(ElementCreateInfo.ForNew);
+            Machine.AddContent(C);
+            C.Name = "C";
+            D = AddState(C.NestedDiagram, "D");
+            Transition = Definition.WiringBehavior.CreateWire();
+            Machine.AddContent(Transition);
+            Transition.ConnectTerminal(A.OutputTerminals.First());
+            Transition.ConnectTerminal(B.InputTerminals.First());
+            Transition.CreateComment<TransitionCondition>(Transition.Segments.First(), default).Text = "go";
+        }
+
+        public PluginHost Host { get; } = new PluginHost();
+
+        public string Directory { get; }
+
+        public FiniteStateMachineDefinition Definition { get; }
+
+        public FiniteStateMachineRootDiagram Machine { get; }
+
+        public State A { get; }
+
+        public State B { get; }
+
+        public CompoundState C { get; }
+
+        public State D { get; }
+
+        public Wire Transition { get; }
+
+        public Task<CompileOutcome> CompileAsync() => Host.CompileAsync(Definition, Directory, "P");
+
+        /// <summary>
+        /// Builds the document's DFIR as its compiler service does (the MOC plug-in and its transforms), runs
+        /// SmeeCompilerErrorReflectionTransform on it with <paramref name="errorFile"/>, and reflects the messages
+        /// onto the source model.
+        /// </summary>
+        public async Task<IReadOnlyList<SemanticMessage>> ReflectAsync(string errorFile)
+        {
+            var compilerService = Definition.ReferencingEnvoy.QueryService<CompilerService>().First();
+            var token = new CompileCancellationToken();
+            MocReflector reflector = null;
+            var manager = new FiniteStateMachineMocPlugin(Host.Host, compilerService).GenerateMocTransformManagerAndSourceDfir(new DfirCreationArguments
+            {
+                SourceModel = Definition,
+                CompileCancellationToken = token,
+                ReflectionCancellationToken = new ReflectionCancellationToken(),
+                BuildSpecSource = Definition.ReferencingEnvoy,
+                PrebuildTransform = (root, r, plugin) => reflector = r,
+            });
+            await manager.ExecuteTransformsAsync(token);
+            await new SmeeCompilerErrorReflectionTransform(errorFile).ExecuteAsync(manager.SourceDfir, token);
+            reflector.ReflectMessages(manager.SourceDfir);
+            return reflector.ReflectedMessages;
+        }
+
+        /// <summary>Writes an error file of the native compiler's form; each error is (number, location, expression or null).</summary>
+        public string WriteErrorFile(params (int Number, string Location, string Expression)[] errors)
+        {
+            var path = Path.Combine(Directory, "test_errors.json");
+            File.WriteAllText(path, "{\"Error\":[" + string.Join(",", errors.Select(e =>
+                "{\"ErrorNumber\":" + e.Number + ",\"ErrorText\":\"t\",\"Location\":\"" + e.Location + "\",\"Parameters\":[" +
+                (e.Expression == null ? string.Empty : "{\"ParameterNumber\":1,\"ParameterText\":\"Expression:\",\"Text\":\"" + e.Expression + "\"}") + "]}")) + "]}");
+            return path;
+        }
+
+        private static State AddState(Diagram diagram, string name)
+        {
+            var state = State.Create(ElementCreateInfo.ForNew);
+            state.Name = name;
+            diagram.AddContent(state);
+            return state;
+        }
+    }
+
+    public class ErrorReflectionTests
+    {
+        private static SemanticMessage Single(IEnumerable<SemanticMessage> messages, MessageDescriptor descriptor) =>
+            Assert.Single(messages, m => m.Message.Descriptor.Equals(descriptor));
+
+        private static Dictionary<string, string> Attributes(SemanticMessage message) =>
+            message.Message.Attributes.ToDictionary(a => a.Key, a => a.Value);
+
+        [Fact]
+        public async Task EachErrorLandsOnWhatItsLocationNames()
+        {
+            var doc = new SmeeTestDocument();
+            var messages = await doc.ReflectAsync(doc.WriteErrorFile(
+                (-287, "/", null),
+                (-288, "/program_info", null),
+                (-274, "/State Machine 1", null),
+                (-277, "/State Machine 1/A", null),
+                (-273, "/State Machine 1/C", null),
+                (-272, "/state_machines/0:State Machine 1/2:C/0:D", null),
+                (-279, "/State Machine 1/A", "go"),
+                (-257, "/digital_outputs/1:DO1", null),
+                (-275, "/analog_inputs/2:AI2", null)));
+
+            Assert.Same(doc.Definition, Single(messages, FiniteStateMachineCommonErrorMessage.InternalError).Element);
+            Assert.Same(doc.Definition, Single(messages, FiniteStateMachineCommonErrorMessage.FileReadError).Element);
+            Assert.Same(doc.Definition, Single(messages, FiniteStateMachineCommonErrorMessage.InvalidOutputDrive).Element);
+            Assert.Same(doc.Definition, Single(messages, FiniteStateMachineCommonErrorMessage.NoWritableSignal).Element);
+
+            var machine = Single(messages, FiniteStateMachineCommonErrorMessage.NoInitialState);
+            Assert.Same(doc.Machine, machine.Element);
+            Assert.Equal("State Machine 1", Attributes(machine)["State Machine Name"]);
+
+            var state = Single(messages, FiniteStateMachineCommonErrorMessage.StateNameReused);
+            Assert.Same(doc.A, state.Element);
+            Assert.Equal("A", Attributes(state)["State Name"]);
+            Assert.Equal("State Machine 1", Attributes(state)["State Machine Name"]);
+            Assert.Same(doc.C, Single(messages, FiniteStateMachineCommonErrorMessage.TimersExhausted).Element);
+            Assert.Same(doc.D, Single(messages, FiniteStateMachineCommonErrorMessage.SignalNameUsedMultipleTimes).Element);
+
+            var transition = Single(messages, FiniteStateMachineCommonErrorMessage.UnmatchedParen);
+            Assert.Same(doc.Transition, transition.Element);
+            Assert.Equal("go", Attributes(transition)["Expression:"]);
+
+            Assert.All(messages, m => Assert.Equal(MessageSeverity.Error, m.Message.Severity));
+            Assert.Equal(9, messages.Count);
+        }
+
+        [Fact]
+        public async Task SeverityFollowsTheSignAndUnknownCodesGiveUnknownError()
+        {
+            var doc = new SmeeTestDocument();
+            var messages = await doc.ReflectAsync(doc.WriteErrorFile((268435457, "/State Machine 1/B", null), (-999, "/State Machine 1/B", null)));
+
+            var warning = Single(messages, FiniteStateMachineCommonErrorMessage.UnreachableState);
+            Assert.Equal(MessageSeverity.Warning, warning.Message.Severity);
+            Assert.Same(doc.B, warning.Element);
+            var unknown = Single(messages, FiniteStateMachineCommonErrorMessage.CompilerErrorCodeToMessageDescriptorMapping(-999));
+            Assert.Equal("UnknownError", unknown.Message.Descriptor.MessageKey);
+            Assert.Equal(MessageSeverity.Error, unknown.Message.Severity);
+        }
+
+        [Theory]
+        [InlineData("no location")] // no location pattern matches
+        [InlineData("/State Machine 1/Z")] // a state location that names no state
+        public async Task AnErrorNothingMatchesGivesCompileFailedNamingTheErrorFile(string location)
+        {
+            var doc = new SmeeTestDocument();
+            var errorFile = doc.WriteErrorFile((-280, location, null));
+            var messages = await doc.ReflectAsync(errorFile);
+
+            var failed = Assert.Single(messages);
+            Assert.Equal(FiniteStateMachineCommonErrorMessage.SafetyCompileFailed, failed.Message.Descriptor);
+            Assert.Same(doc.Definition, failed.Element);
+            Assert.Equal(errorFile, Attributes(failed)["Error output"]);
+        }
+    }
+}
