@@ -68,6 +68,12 @@ namespace NationalInstruments.SourceModel
             var valid = item != null && item.TargetElement is T && (item.NewOwner is TOwner || (item.NewOwner == null && item.OldOwner is TOwner));
             return valid ? new OwnerChange<T, TOwner>(true, (T)item.TargetElement, item.OldOwner as TOwner, item.NewOwner as TOwner) : default;
         }
+
+        /// <summary>Reverts the change as an undo does: the item is then in the Undone state.</summary>
+        internal virtual void UndoItem()
+        {
+            State = TransactionState.Undone;
+        }
     }
 
     public struct PropertyChange<TValue>
@@ -124,6 +130,14 @@ namespace NationalInstruments.SourceModel
         public void Undo() => _setter?.Invoke(OldValue, TransactionItemCallbackReason.Undo);
 
         public void Redo() => _setter?.Invoke(NewValue, TransactionItemCallbackReason.Redo);
+
+        /// <summary>Restores the old value and tells the element's observers, with this item.</summary>
+        internal override void UndoItem()
+        {
+            base.UndoItem();
+            Undo();
+            TargetElement.RaisePropertyChanged(PropertyName, this);
+        }
     }
 
     public class OwnerComponentTransactionItem : TransactionItem
@@ -138,6 +152,14 @@ namespace NationalInstruments.SourceModel
         public Element OldOwner { get; }
 
         public Element NewOwner { get; }
+
+        /// <summary>Moves the component back to its old owner.</summary>
+        internal override void UndoItem()
+        {
+            base.UndoItem();
+            NewOwner?.RemoveComponent(TargetElement);
+            OldOwner?.AddComponent(TargetElement);
+        }
     }
 
     public class BoundsTransactionItem : TransactionItem
@@ -182,7 +204,9 @@ namespace NationalInstruments.SourceModel
 
         internal static void Enlist(TransactionItem item)
         {
-            (item.TargetElement.TransactionManager as TransactionManager)?.Record(item);
+            // A removed component has no owner any more: its removal belongs to the old owner's tree.
+            var element = item.TargetElement.Owner ?? (item as OwnerComponentTransactionItem)?.OldOwner ?? item.TargetElement;
+            (element.TransactionManager as TransactionManager)?.Record(item);
         }
     }
 
@@ -211,6 +235,7 @@ namespace NationalInstruments.SourceModel
     {
         private readonly Element _root;
         private Transaction _current;
+        private readonly Stack<Transaction> _committed = new Stack<Transaction>();
 
         public TransactionManager(Element root)
         {
@@ -232,6 +257,18 @@ namespace NationalInstruments.SourceModel
         public IDisposable BeginAtomicAction() => new NestedTransaction();
 
         public void MarkClean() => IsDirty = false;
+
+        /// <summary>Undoes the last committed transaction, its items in reverse order.</summary>
+        public void Undo()
+        {
+            if (_current == null && _committed.Count > 0)
+            {
+                foreach (var item in Enumerable.Reverse(_committed.Pop().Items))
+                {
+                    item.UndoItem();
+                }
+            }
+        }
 
         internal void Record(TransactionItem item) => _current?.Items.Add(item);
 
@@ -257,6 +294,7 @@ namespace NationalInstruments.SourceModel
                 if (transaction.Items.Count > 0)
                 {
                     IsDirty = true;
+                    _committed.Push(transaction);
                 }
             }
             finally
