@@ -253,11 +253,13 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
             }
         }
 
+        private IRowContent _content;
+
         /// <inheritdoc />
         public override IRowContent RowContent
         {
-            // A new row content object is made on every read, so callers get no shared instance.
-            get { return new AnalogIOConfigurationRowContent( this ); }
+            // Made on first read and kept, so the data source finds the channel's row by it.
+            get { return _content ?? ( _content = new AnalogIOConfigurationRowContent( this ) ); }
         }
 
         /// <inheritdoc />

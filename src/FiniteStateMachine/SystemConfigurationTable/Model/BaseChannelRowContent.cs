@@ -70,7 +70,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
             {
                 // The enum value is shown as localized text; any other value falls through to the
                 // raw property value.
-                VariableChannel.VariableDefaultValue? defaultValue = base.GetValue(column) as VariableChannel.VariableDefaultValue?;
+                VariableChannel.VariableDefaultValue? defaultValue = ChannelModel.GetPropertyValue(ColumnToPropertyKeyMap[column]) as VariableChannel.VariableDefaultValue?;
                 if (defaultValue != null)
                 {
                     switch (defaultValue)

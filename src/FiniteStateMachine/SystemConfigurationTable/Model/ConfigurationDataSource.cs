@@ -139,12 +139,11 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
                         // current configuration are still added below.
                         if (transactionItem.AsPropertyChange<IOChannel, ChannelConfiguration>(IOChannel.ActiveConfigurationProperty).IsValid)
                         {
-                            // On undo the transaction item is no longer in the Executed state, so
-                            // the configuration whose rows are removed is taken from OldValue
-                            // instead of NewValue.
+                            // The rows removed are those of the configuration the channel leaves:
+                            // OldValue when the change is executed, NewValue when it is undone.
                             var variableChange = transactionItem.State == TransactionState.Executed ?
-                                transactionItem.AsPropertyChange<IOChannel, ChannelConfiguration>(IOChannel.ActiveConfigurationProperty).NewValue :
-                                transactionItem.AsPropertyChange<IOChannel, ChannelConfiguration>(IOChannel.ActiveConfigurationProperty).OldValue;
+                                transactionItem.AsPropertyChange<IOChannel, ChannelConfiguration>(IOChannel.ActiveConfigurationProperty).OldValue :
+                                transactionItem.AsPropertyChange<IOChannel, ChannelConfiguration>(IOChannel.ActiveConfigurationProperty).NewValue;
 
 
                             RemoveWhere(content => variableChange.Faults.Select(f => f.RowContent).Contains(content));
@@ -197,9 +196,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
                 {
                     var channelModelElement = newComponent as IOChannel;
                     channelModelElement.ChannelFaults.ForEach((f) => { f.AddObserver(this); });
-                    // When a single IO channel is added, its fault rows go in before the channel's
-                    // own row, and its warnings get no rows at this point.
-                    channelModelElement.ChannelFaults.ForEach((f) => { Add(f.RowContent); });
+                    // When a single IO channel is added, its fault and warning rows go in before
+                    // the channel's own row.
+                    channelModelElement.ChannelFaultsAndWarnings.ForEach((f) => { Add(f.RowContent); });
                 }
 
                 // The new component is subscribed before its row is added, so property changes
@@ -223,7 +222,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
                     {
                         var channelAsIChannel = (IOChannel)channel;
                         channelAsIChannel.ChannelFaults.ForEach((f) => { f.AddObserver(this); });
-                        channelAsIChannel.ChannelFaults.ForEach((f) => { Add(f.RowContent); });
+                        channelAsIChannel.ChannelFaultsAndWarnings.ForEach((f) => { Add(f.RowContent); });
                     }
                 }
             }

@@ -9,7 +9,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
     /// <summary>
     /// Delegate configuration for no channel configuration.
     /// </summary>
-    public class UnusedConfiguration : ChannelConfigurationBase<DigitalChannel>
+    public class UnusedConfiguration : ChannelConfigurationBase<IOChannel>
     {
         /// <summary>
         /// The element name is both the XML element written and the key the factory method below is
