@@ -73,9 +73,9 @@ namespace FunctionalSafety.Host
 
         /// <summary>
         /// Compiles an opened document into <paramref name="outputDirectory"/> with the base name of its
-        /// file, with the build symbols RunCommands sets.
+        /// file, with the build symbols RunCommands sets (or the given ones).
         /// </summary>
-        public async Task<CompileOutcome> CompileAsync(FiniteStateMachineDefinition definition, string outputDirectory, string baseName)
+        public async Task<CompileOutcome> CompileAsync(FiniteStateMachineDefinition definition, string outputDirectory, string baseName, SymbolTable symbols = null)
         {
             definition.CompileStarted();
             var targetCompiler = Target.QueryService<ITargetCompilerServices>().First().Compiler;
@@ -83,7 +83,7 @@ namespace FunctionalSafety.Host
             definition.CompileOutputLocation = outputDirectory;
             definition.CompileOutputBaseName = baseName;
 
-            var symbols = new SymbolTable(new List<Symbol>
+            symbols = symbols ?? new SymbolTable(new List<Symbol>
             {
                 new Symbol("SkipSemanticAnalysisSymbol", false.ToString(CultureInfo.InvariantCulture)),
                 new Symbol("RunSmeeCompiler", true.ToString(CultureInfo.InvariantCulture)),

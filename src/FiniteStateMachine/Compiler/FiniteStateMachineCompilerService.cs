@@ -186,8 +186,12 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Com
             // No resource transforms are added, so that list stays empty.
             var resourceTransforms = new List<IDfirTransformBase>();
 
-            // Error reflection is the only first pass transform, so compile errors are mapped back
-            // onto the source model.
+            // Semantic analysis runs first unless the build spec skips it, then error reflection
+            // maps compile errors back onto the source model.
+            if (!specAndQName.BuildSpec.CompilerSymbols.TryGetSymbol(SkipSemanticAnalysisBuildSymbol, out Symbol skipSemanticAnalysis) || !bool.Parse(skipSemanticAnalysis.Value))
+            {
+                firstPassTransforms.Add(new Transforms.SemanticAnalysis.SemanticAnalysisTransform());
+            }
             ReflectErrorsTransform.AddErrorReflection(firstPassTransforms);
 
             return new StandardMocTransformManager(

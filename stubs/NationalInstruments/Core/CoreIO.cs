@@ -29,7 +29,16 @@ namespace NationalInstruments.Core.IO
     {
         public static FileStream Open(string path, FileMode mode) => File.Open(path, mode);
 
-        public static void WriteAllText(string path, string contents) => File.WriteAllText(path, contents);
+        /// <summary>Writes the file; a read-only file is refused as on Windows, whoever runs the program.</summary>
+        public static void WriteAllText(string path, string contents)
+        {
+            if (File.Exists(path) && File.GetAttributes(path).HasFlag(FileAttributes.ReadOnly))
+            {
+                throw new UnauthorizedAccessException("Access to the path '" + path + "' is denied.");
+            }
+
+            File.WriteAllText(path, contents);
+        }
     }
 }
 
