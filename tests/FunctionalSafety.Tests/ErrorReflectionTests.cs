@@ -10,6 +10,7 @@ using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Compile
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Compiler.Transforms.ErrorReflection;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SourceModel;
 using NationalInstruments.Compiler;
+using NationalInstruments.Linking;
 using NationalInstruments.SourceModel;
 using Xunit;
 
@@ -72,9 +73,12 @@ namespace FunctionalSafety.Tests
             var compilerService = Definition.ReferencingEnvoy.QueryService<CompilerService>().First();
             var token = new CompileCancellationToken();
             MocReflector reflector = null;
+            var name = Definition.ReferencingEnvoy.CreateExtendedQualifiedName();
+            var buildSpec = Host.Target.QueryService<ITargetCompilerServices>().First().Compiler.CreateDefaultBuildSpec(name, new SymbolTable(new Symbol[0]));
             var manager = new FiniteStateMachineMocPlugin(Host.Host, compilerService).GenerateMocTransformManagerAndSourceDfir(new DfirCreationArguments
             {
                 SourceModel = Definition,
+                SpecAndQName = new SpecAndQName(buildSpec, name),
                 CompileCancellationToken = token,
                 ReflectionCancellationToken = new ReflectionCancellationToken(),
                 BuildSpecSource = Definition.ReferencingEnvoy,
