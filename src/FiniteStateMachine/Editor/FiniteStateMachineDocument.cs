@@ -298,19 +298,19 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
       /// Determines whether the document is currently showing its diagram control.
       /// </summary>
       /// <returns></returns>
-      internal bool IsDiagramViewActive() => SplitEditControl != null && SplitEditControl.SplitViewState == SplitEditControlViewState.Secondary;
+      internal bool IsDiagramViewActive() => SplitEditControl != null && SplitEditControl.SplitViewState == SplitEditControlViewState.SecondFull;
 
       /// <summary>
       /// Determines whether the document is currently showing its table control.
       /// </summary>
       /// <returns></returns>
-      internal bool IsTableViewActive() => SplitEditControl != null && SplitEditControl.SplitViewState == SplitEditControlViewState.Primary;
+      internal bool IsTableViewActive() => SplitEditControl != null && SplitEditControl.SplitViewState == SplitEditControlViewState.FirstFull;
 
       /// <summary>
       /// Determines whether the document is currently showing both its diagram and table controls.
       /// </summary>
       /// <returns></returns>
-      internal bool IsSplitViewActive() => SplitEditControl != null && SplitEditControl.SplitViewState == SplitEditControlViewState.Both;
+      internal bool IsSplitViewActive() => SplitEditControl != null && SplitEditControl.SplitViewState == SplitEditControlViewState.Vertical;
 
       public string GetStateMachineName(IDocumentEditControlInfo editControlInfo)
       {

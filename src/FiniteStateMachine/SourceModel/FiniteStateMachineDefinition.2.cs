@@ -25,6 +25,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
     public const string PaletteIdentifier = "SsmPalette";
     public const string PaletteTypeIdentifier = "SsmPalettePaletteType";
     public const string ElementName = "FiniteStateMachineDefinition";
+    public const string DefinitionType = ElementName;
     public const string SignalValuesPropertyName = "SignalValues";
     public const string AutoStartPropertyName = "AutoStart";
     public const string GUIDPropertyName = "GUID";

@@ -8,7 +8,7 @@ using ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.Implementation
 namespace ActiproSoftware.Windows.Controls.SyntaxEditor
 {
     /// <summary>A text editor: a document, one view with its caret, and the open completion session.</summary>
-    public class SyntaxEditor
+    public partial class SyntaxEditor
     {
         public SyntaxEditor()
         {
@@ -62,7 +62,7 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor
     }
 
     /// <summary>The document an editor shows: its text and language.</summary>
-    public class EditorDocument
+    public partial class EditorDocument
     {
         public SyntaxLanguage Language { get; set; }
 

@@ -26,6 +26,10 @@ namespace NationalInstruments.Core
         public static bool operator ==(SMPoint a, SMPoint b) => a.Equals(b);
 
         public static bool operator !=(SMPoint a, SMPoint b) => !a.Equals(b);
+#if WINDOWS
+
+        public static explicit operator System.Windows.Point(SMPoint point) => new System.Windows.Point(point.X, point.Y);
+#endif
 
         public override string ToString() => FormattableString.Invariant($"{X},{Y}");
     }
@@ -96,6 +100,14 @@ namespace NationalInstruments.Core
         public SMThickness(double uniform)
         {
             Left = Top = Right = Bottom = (float)uniform;
+        }
+
+        public SMThickness(double left, double top, double right, double bottom)
+        {
+            Left = (float)left;
+            Top = (float)top;
+            Right = (float)right;
+            Bottom = (float)bottom;
         }
 
         public float Left { get; }

@@ -27,7 +27,7 @@ namespace NationalInstruments.Core
 
         public override string ToString() => "{" + Namespace + "}" + Name;
 
-        public static explicit operator BindingKeyword(string name) => new BindingKeyword(name, string.Empty);
+        public static implicit operator BindingKeyword(string name) => new BindingKeyword(name, string.Empty);
     }
 
     public static class Verifier

@@ -13,11 +13,6 @@ namespace NationalInstruments.Shell
     {
     }
 
-    /// <summary>Where commands are presented (the stand-in has no UI).</summary>
-    public interface ICommandPresentationContext
-    {
-    }
-
     /// <summary>A palette: a named set of entries the user places on a diagram.</summary>
     public abstract class PaletteType
     {
@@ -116,5 +111,13 @@ namespace NationalInstruments.Design
     public static class DragDrop
     {
         public const string NIDataFormatPrefix = "NationalInstruments.";
+    }
+}
+
+namespace NationalInstruments.Core
+{
+    /// <summary>Where commands are presented (the stand-in has no UI).</summary>
+    public interface ICommandPresentationContext
+    {
     }
 }

@@ -152,7 +152,9 @@ namespace NationalInstruments.SourceModel
     {
         None = 0,
         Required = 1,
-        BorderNodes = 2
+        BorderNodes = 2,
+        TunnelAndWiresOnly = 4,
+        InitializeAlignmentToNull = 8
     }
 
     public class StructureIntersection

@@ -14,7 +14,8 @@ namespace NationalInstruments.SourceModel
     public enum ElementState
     {
         Normal,
-        Deleted
+        Deleted,
+        Writable
     }
 
     public enum StopAtAncestor

@@ -67,6 +67,8 @@ namespace NationalInstruments.DataTypes
 
         internal static NIType VoidType { get; } = new NIType("Void");
 
+        internal static NIType Int64Type { get; } = new NIType("Int64");
+
         public bool IsUnset() => ReferenceEquals(this, Unset);
 
         public override string ToString() => Name;
@@ -75,6 +77,8 @@ namespace NationalInstruments.DataTypes
     public static class PFTypes
     {
         public static NIType Void => NIType.VoidType;
+
+        public static NIType Int64 => NIType.Int64Type;
     }
 
     public static class Factory

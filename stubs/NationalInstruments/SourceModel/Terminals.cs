@@ -81,7 +81,7 @@ namespace NationalInstruments.SourceModel
             }
         }
 
-        public Terminal ConnectedTerminal { get; private set; }
+        public Terminal ConnectedTerminal { get; set; }
 
         public bool Connected => ConnectedTerminal != null;
 

@@ -31,7 +31,11 @@ namespace NationalInstruments.SourceModel
     {
         User,
         NonUser,
-        Geometric
+        Geometric,
+        Semantic,
+        NoUndo,
+        NonInteractive,
+        UiCommit
     }
 
     /// <summary>One recorded change of an element.</summary>
@@ -48,7 +52,7 @@ namespace NationalInstruments.SourceModel
 
         public string PropertyName { get; }
 
-        public TransactionHints Hints { get; }
+        public TransactionHints Hints { get; set; }
 
         public TransactionState State { get; internal set; } = TransactionState.Executed;
 

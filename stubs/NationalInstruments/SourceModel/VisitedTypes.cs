@@ -5,15 +5,13 @@ namespace NationalInstruments.SourceModel
 
     public interface ITargetScope { }
 
-    public class ManhattanWireJoint { }
+    public class ManhattanWireJoint : WireJoint { }
 
     public class ConfigurableTerminal { }
 
     public class ConfigurableNode { }
 
     public class Icon { }
-
-    public class DiagramDecoration { }
 
     public class DataAccessor { }
 

@@ -174,7 +174,7 @@ namespace NationalInstruments.SourceModel
         public IList<WireSegment> Segments => Components.OfType<WireSegment>().ToList();
 
         /// <summary>The comment attached to this wire (the one CreateComment made or a parsed one attached to it).</summary>
-        public WireComment Comment { get; internal set; }
+        public WireComment Comment { get; set; }
 
         /// <summary>Adds a wire end joined to the given terminal, with an end joint at its hotspot and a segment from the previous end.</summary>
         public WireTerminal ConnectTerminal(Terminal terminal)
@@ -239,7 +239,7 @@ namespace NationalInstruments.SourceModel
     }
 
     /// <summary>A text attached to a wire.</summary>
-    public class WireComment : Content
+    public class WireComment : DiagramDecoration
     {
         public const string WireCommentPostParseFixupName = "WireCommentPostParseFixup";
         private string _text = string.Empty;
@@ -263,7 +263,7 @@ namespace NationalInstruments.SourceModel
 
         public SMPoint Point { get; set; }
 
-        public virtual IViewElement AttachedTo
+        public override IViewElement AttachedTo
         {
             get => _attachedTo;
             set

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using NationalInstruments.Core;
+using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SourceModel;
 using NationalInstruments.CompactRio.FunctionalSafety.Resources;
 using NationalInstruments.Composition;
 using NationalInstruments.Controls;

@@ -152,7 +152,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
             // Both commands get the control itself as their parameter, and they appear in the
             // order they are added here.
             List<ShellCommandInstance> commands = new List<ShellCommandInstance>();
-            ShellRelayCommand createWireCommand = new ShellRelayCommand(null, (parameter, host, site) => !site.EditControl.IsReadOnly) { LabelTitle = Resources.LocalizedStrings.CreateWireCommand_Name, Weight = 0.1 };
+            ShellRelayCommand createWireCommand = new ShellRelayCommand(null, (parameter, host, site) => !site.EditControl.IsReadOnly) { LabelTitle = FunctionalSafety.Resources.LocalizedStrings.CreateWireCommand_Name, Weight = 0.1 };
             commands.Add(new ShellCommandInstance(WireViewModel.CleanupWireCommand) { CommandParameter = sender });
             commands.Add(new ShellCommandInstance(TransitionViewModel.CreateTransitionConditionCommand) { CommandParameter = sender });
             return commands;

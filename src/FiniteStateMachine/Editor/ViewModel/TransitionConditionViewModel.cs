@@ -16,7 +16,6 @@ using ActiproSoftware.Text.Implementation;
 using NationalInstruments.FunctionalSafetyPlugin.Moc.View;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SourceModel;
 using NationalInstruments.CompactRio.FunctionalSafety.Resources;
-using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.ConfigurationParser;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Editor.ViewModel
 {

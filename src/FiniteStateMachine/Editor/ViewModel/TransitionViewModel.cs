@@ -179,7 +179,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
             // A terminal needs no arrow when its wireable terminal is inout or is the end of the
             // wire being previewed by the wiring tool; a null wireable terminal counts as not
             // inout.
-            var valuesToCheck = terminal.ConnectedWireableTerminal?.Direction != Direction.Inout
+            var valuesToCheck = terminal.ConnectedWireableTerminal?.Direction != Direction.InOut
                                 && WiringToolViewModel.PreviewWiringEnd != terminal.ConnectedTerminal;
 
             Tunnel connectedTunnel = terminal.ConnectedWireableTerminal?.Owner as Tunnel;
