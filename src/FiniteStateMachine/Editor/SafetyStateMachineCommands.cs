@@ -266,13 +266,12 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
                     {
                         definition.SetModuleType((SafetyModuleType)choiceCommandParameter.Chosen);
 
-                        // Diagrams are removed starting at the first index the new module does not
-                        // allow, and continuing up to the end of RootDiagrams.
-                        for (int diagramIndex = ModuleCapabilities.Modules[(SafetyModuleType)choiceCommandParameter.Chosen].NumberOfStateMachineDiagrams;
-                             diagramIndex < definition.RootDiagrams.Count();
-                             diagramIndex++)
+                        // The diagrams in use beyond the number the new module allows are removed,
+                        // the same ones the prompt above counted.
+                        foreach (var editorInfo in configDocument.ActiveEditorInfos
+                                     .Skip(ModuleCapabilities.Modules[(SafetyModuleType)choiceCommandParameter.Chosen].NumberOfStateMachineDiagrams).ToList())
                         {
-                            configDocument.RemoveDiagram(diagramIndex);
+                            configDocument.RemoveDiagram(editorInfo);
                         }
 
                         // BeginTransaction may return null, so the commit is guarded.

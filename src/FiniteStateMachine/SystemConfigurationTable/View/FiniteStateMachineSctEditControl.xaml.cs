@@ -33,6 +33,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
             FiniteStateMachineDefinition finiteStateMachineDefinition = (FiniteStateMachineDefinition)this.EditorInfo.RootElement;
             DocumentViewModel = new FiniteStateMachineConfigurationSctDocumentViewModel(finiteStateMachineDefinition.ConfigurationDataSource);
             ConfigurationTable.DataContext = DocumentViewModel.ConfigurationTableViewModel;
+            ConfigurationTable.DataGridBehavior = new IOConfigurationDataGridBehavior();
 
             // The toolbar shares the table's view model, so its remove command can act on the rows
             // selected in the table.

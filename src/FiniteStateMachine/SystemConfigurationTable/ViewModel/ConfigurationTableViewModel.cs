@@ -26,6 +26,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
             // Groups rows by channel type in ascending order. Each group then gets its own column
             // set from CreateGroupViewModel.
             GroupBy(new SortDescription(ColumnManager.GetColumnDescriptor(ColumnManager.ChannelTypeColumn), ListSortDirection.Ascending));
+            RowViewModelGenerator = GenerateRowViewModel;
         }
 
         /// <summary>

@@ -93,7 +93,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
                 Point modelVisualPosition =
                     (Point)DesignerSurfaceProperties.GetAsModelPosition(position, designerModelVisual).Point;
                 Rect bounds = new Rect(modelVisualPosition, default(Size));
-                bounds.Inflated(10, 10);
+                bounds = bounds.Inflated(10, 10);
                 // Only the first Node hit at the release point is tried for reconnection.
                 Node node = Terminal.Diagram.HitTest(bounds).OfType<Node>().FirstOrDefault();
                 if (node != null)

@@ -111,10 +111,11 @@ namespace NationalInstruments.FunctionalSafetyPlugin.Moc.View
                         // point sits above the end. For a start at (0,0) and a joint at (30,50),
                         // the distance is 50.
                         double distance = Math.Max(Math.Abs(startPoint.X + leftMost.X - j.Current.X), Math.Abs(startPoint.Y + leftMost.Y - j.Current.Y));
-                        // Point1 keeps its default of (0,0), so the first control point is the
-                        // origin of the offset space rather than the start point.
+                        // The curve leaves the start point and comes down into the joint from
+                        // above.
                         var myBezierpath = new BezierSegment
                         {
+                            Point1 = startPoint,
                             Point2 = new Point(j.Current.X - leftMost.X, j.Current.Y - leftMost.Y - distance),
                             Point3 = new Point(j.Current.X - leftMost.X, j.Current.Y - leftMost.Y),
                         };
