@@ -288,7 +288,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
                     b.InnerTerminals
                     .All(t => !t.Connected)
                     && b.PrimaryOuterTerminal.Connected
-                    && b.PrimaryOuterTerminal.Direction == Direction.Input)
+                    && b.PrimaryOuterTerminal.Direction == Direction.Output)
                 .Select(b => ((Terminal)b.PrimaryOuterTerminal).ConnectedTerminal.GetFirstAncestorOfType<Transition>())
                 .Where(t => t != null);
 
@@ -633,11 +633,11 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
             foreach (var borderNode in BorderNodes)
             {
                 // Only the first inner terminal of each border node is checked. Unconnected ones
-                // become compound-state terminal nodes for the compiler, taking the direction of
-                // that inner terminal.
+                // become compound-state terminal nodes for the compiler, keeping the border node's
+                // outer direction.
                 if (!borderNode.PrimaryInnerTerminals.First().Connected)
                 {
-                    CompilerDfir.CompoundStateTerminalNode.Create(compoundStateNode, DfirBuilder.TranslateDirection(borderNode.PrimaryInnerTerminals.First().Direction));
+                    CompilerDfir.CompoundStateTerminalNode.Create(compoundStateNode, DfirBuilder.TranslateDirection(borderNode.PrimaryOuterTerminal.Direction));
                 }
             }
 
