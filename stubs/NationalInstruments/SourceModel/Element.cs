@@ -103,7 +103,13 @@ namespace NationalInstruments.SourceModel
                 return;
             }
 
-            item.Owner?.RemoveComponent(item);
+            // A move is one owner change: the element leaves its old owner's list here and is told of
+            // both owners when inserted.
+            if (item.Owner?.Components is OwnerComponentCollection oldCollection)
+            {
+                oldCollection.Items.Remove(item);
+            }
+
             base.InsertItem(index, item);
             Owner.ComponentWasInserted(item, index);
         }
@@ -271,6 +277,8 @@ namespace NationalInstruments.SourceModel
             component.OnOwnerChangedFromNewTransaction(oldOwner);
             component.OnEveryOwnerChangedNonTransacting(oldOwner);
             OnComponentInserted(component);
+            oldOwner?.OnComponentRemoved(component);
+            oldOwner?.NotifyObservers(o => o.ComponentRemoved(oldOwner, component, item));
             NotifyObservers(o => o.ComponentAdded(this, component, index, item));
         }
 

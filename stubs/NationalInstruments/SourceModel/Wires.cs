@@ -176,7 +176,8 @@ namespace NationalInstruments.SourceModel
         /// <summary>The comment attached to this wire (the one CreateComment made or a parsed one attached to it).</summary>
         public WireComment Comment { get; internal set; }
 
-        /// <summary>Adds a wire end joined to the given terminal, with an end joint at its hotspot and a segment from the previous end.</summary>
+        /// <summary>Adds a wire end joined to the given terminal, with an end joint at its hotspot and a segment from the previous end
+        /// (the wire's bounds are set when it is placed, or read from the file).</summary>
         public WireTerminal ConnectTerminal(Terminal terminal)
         {
             var end = new WireTerminal();
@@ -192,11 +193,10 @@ namespace NationalInstruments.SourceModel
             }
 
             terminal?.ConnectTo(end);
-            UpdateBounds();
             return end;
         }
 
-        private void UpdateBounds()
+        internal void UpdateBounds()
         {
             var joints = Joints;
             if (joints.Count > 0)
@@ -314,7 +314,8 @@ namespace NationalInstruments.SourceModel
         /// <summary>
         /// Wires a source terminal to a destination terminal with the definition's wiring behaviour. Terminals on
         /// different diagrams are joined through tunnels made by each crossed structure (MakeDefaultBorderNode), one
-        /// wire per diagram; the behaviour then settles the tunnels (ConfigureTunnels). Returns the last wire.
+        /// wire per diagram; the behaviour then settles the tunnels made and those wired at either end (ConfigureTunnels).
+        /// Returns the last wire.
         /// </summary>
         public static Wire Connect(Terminal source, Terminal destination, IWiringBehavior behavior = null)
         {
@@ -346,12 +347,13 @@ namespace NationalInstruments.SourceModel
             }
 
             wire = WireOnDiagram(behavior, destination.Diagram, current, destination, placed);
+            tunnels.AddRange(new[] { source.Owner, destination.Owner }.OfType<BorderNode>());
             if (tunnels.Count > 0)
             {
                 behavior.ConfigureTunnels(tunnels);
             }
 
-            placed.ForEach(p => p.Item2.AddContent(p.Item1));
+            placed.ForEach(p => { p.Item2.AddContent(p.Item1); p.Item1.UpdateBounds(); });
 
             return wire;
         }
