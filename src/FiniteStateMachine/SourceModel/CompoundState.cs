@@ -264,7 +264,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
             var index = 1;
             _transitionsForLoad.ForEach(t =>
             {
-                if (OutputTerminals
+                if (BorderNodes.SelectMany(b => b.OutputTerminals)
                         .FirstOrDefault(term => t.SourceTerminalName == term.TerminalIdentifier)
                         ?.ConnectedTerminal?.Owner is Transition transition)
                 {
@@ -665,6 +665,22 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
             // This clears every direct child state, including one the caller may want to keep as
             // initial.
             NestedDiagram.Children.OfType<IState>().ForEach(state => state.IsInitial = false);
+        }
+
+        /// <summary>
+        /// Removes this compound state and keeps its content: its states, compound states and transitions (with their
+        /// conditions) move to the diagram that owns it, its initial state first so that it takes over when this
+        /// compound state was the initial one.
+        /// </summary>
+        public void TransferToParentDiagram()
+        {
+            var parentDiagram = (Diagram)Owner;
+            Delete();
+            NestedDiagram.Components.OfType<Content>()
+                .Where(c => c is IState || c is Transition || c is TransitionCondition)
+                .OrderBy(c => !(c is IState state && state.IsInitial))
+                .ToList()
+                .ForEach(parentDiagram.AddContent);
         }
 
         /// <summary>

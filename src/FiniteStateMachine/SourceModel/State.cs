@@ -47,6 +47,16 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
             return state;
         }
 
+        /// <inheritdoc/>
+        protected override void Init(IElementCreateInfo info)
+        {
+            base.Init(info);
+            if (info.ForParse)
+            {
+                info.FixupRegistrar.RegisterParseCompleteFixup(this, StateTransitionFixup);
+            }
+        }
+
         /// <summary>
         /// Gets or sets if the state is initial.
         /// </summary>

@@ -82,7 +82,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
 
         /// <summary>
         /// A compound state gets its transitions from output-direction border terminals rather than
-        /// from its own output terminals; these are added unsorted, unlike the leaf constructor.
+        /// from its own output terminals; like the leaf constructor, they are sorted by priority.
         /// </summary>
         public StateNodeJson(CompoundStateNode node)
             : this(node as StateMachineFrame)
@@ -101,6 +101,8 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
                     }
                 }
             }
+
+            Transitions.Sort((t1, t2) => t1.Priority.CompareTo(t2.Priority));
         }
 
         /// <summary>
