@@ -1,0 +1,131 @@
+using System.Linq;
+using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SourceModel;
+using NationalInstruments.SourceModel;
+using Xunit;
+using static FunctionalSafety.Tests.StateMachineSketch;
+
+namespace FunctionalSafety.Tests
+{
+    public class CompoundStateTests
+    {
+        [Fact]
+        public void TransitionsThroughTunnelsCompileToWhereTheModelSaysTheyGo()
+        {
+            var sketch = new StateMachineSketch();
+            var a = AddState(sketch.Root, "A");
+            var cs = AddCompoundState(sketch.Root, "CS");
+            var d = AddState(sketch.Root, "D");
+            var e = AddState(sketch.Root, "E");
+            var b = AddState(cs.NestedDiagram, "B");
+            var c = AddState(cs.NestedDiagram, "C");
+            var entering = Wire(a, b);
+            var leaving = Wire(c, d);
+            Wire(b, c);
+            var ownTunnel = AddTunnel(cs);
+            var own = Wire(ownTunnel.PrimaryOuterTerminal, T(e, "i1"));
+            Wire(AddTunnel(cs).PrimaryOuterTerminal, T(d, "i2"));
+            var intoTunnel = AddTunnel(cs);
+            var into = Wire(T(e, "o1"), intoTunnel.PrimaryOuterTerminal);
+            Wire(a, e, 2);
+            Condition(entering, "DI0");
+            Condition(leaving, "DI1");
+            Condition(own, "DI2");
+            a.SetTransitionPriority(e, 1);
+            cs.SetTransitionPriority(d, 1);
+
+            var enteringTunnel = (BorderNode)entering.InputTerminals.Single().ConnectedTerminal.Owner;
+            var leavingTunnel = (BorderNode)leaving.InputTerminals.Single().ConnectedTerminal.Owner;
+            Assert.Equal((Direction.Input, Direction.Output), (enteringTunnel.PrimaryOuterTerminal.Direction, enteringTunnel.PrimaryInnerTerminals.Single().Direction));
+            Assert.Equal((Direction.Output, Direction.Input), (leavingTunnel.PrimaryOuterTerminal.Direction, leavingTunnel.PrimaryInnerTerminals.Single().Direction));
+            Assert.Equal(Direction.Output, ownTunnel.PrimaryOuterTerminal.Direction);
+            Assert.Equal(Direction.Input, intoTunnel.PrimaryOuterTerminal.Direction);
+            var outerEntering = sketch.Root.Wires.OfType<Transition>().Single(t => t.FinalSegment() == entering);
+            Assert.Equal((b, a, "DI0"), ((State)outerEntering.DestinationState, (State)outerEntering.SourceStates.Single(), outerEntering.Condition));
+            var innerLeaving = cs.NestedDiagram.Wires.OfType<Transition>().Single(t => t != leaving && t.FinalSegment() == leaving);
+            Assert.Equal((d, c, "DI1"), ((State)innerLeaving.DestinationState, (State)innerLeaving.SourceStates.Single(), innerLeaving.Condition));
+            Assert.Equal(new IState[] { cs }, own.SourceStates);
+            Assert.Same(cs, into.DestinationState);
+            Assert.Equal(2, cs.Transitions.Count());
+            Assert.Equal("E,B", Names(a));
+            Assert.Equal("D,E", Names(cs));
+            Assert.Equal("D", Names(c));
+
+            var (outcome, machine) = sketch.Compile();
+
+            Assert.True(outcome.Succeeded, string.Join("; ", outcome.Messages.Select(m => m.Message.Descriptor.MessageKey)));
+            Assert.Equal(new[] { "/E", "/CS/B DI0" }, JsonTransitions(machine.Value, "A"));
+            Assert.Equal(new[] { "/D", "/E DI2" }, JsonTransitions(machine.Value, "CS"));
+            Assert.Equal(new[] { "/D DI1" }, JsonTransitions(machine.Value, "CS", "C"));
+            Assert.Equal(new[] { "/CS" }, JsonTransitions(machine.Value, "E"));
+        }
+
+        [Fact]
+        public void CompoundStateNameIsItsLabelAndItsFirstStateIsInitial()
+        {
+            var sketch = new StateMachineSketch();
+            var cs = AddCompoundState(sketch.Root, "Mode");
+            var a = AddState(sketch.Root, "A");
+            var b = AddState(cs.NestedDiagram, "B");
+            var c = AddState(cs.NestedDiagram, "C");
+
+            cs.Name = "9Mode";
+
+            Assert.Equal("Mode", cs.Label.Text);
+            Assert.Equal("Mode", cs.Name);
+            Assert.Equal((true, false), (cs.IsInitial, a.IsInitial));
+            Assert.Equal((true, false), (b.IsInitial, c.IsInitial));
+            Assert.True(cs.HasInitialState(c));
+        }
+
+        [Fact]
+        public void RemovingACompoundStateKeepsItsContentOnTheParentDiagram()
+        {
+            var sketch = new StateMachineSketch();
+            var cs = AddCompoundState(sketch.Root, "CS");
+            var a = AddState(sketch.Root, "A");
+            var b = AddState(cs.NestedDiagram, "B");
+            var c = AddState(cs.NestedDiagram, "C");
+            var inner = AddCompoundState(cs.NestedDiagram, "Inner");
+            var transition = Wire(b, c);
+            var condition = Condition(transition, "DI0");
+
+            using (var transaction = cs.Owner.TransactionManager.BeginTransaction("Removing Compound State"))
+            {
+                cs.TransferToParentDiagram();
+                transaction.Commit();
+            }
+
+            Assert.Null(cs.Owner);
+            Assert.All(new Element[] { b, c, inner, transition, condition }, x => Assert.Same(sketch.Root, x.Owner));
+            Assert.Equal((true, false, false), (b.IsInitial, a.IsInitial, c.IsInitial));
+            Assert.Same(c, transition.DestinationState);
+            Assert.Equal("DI0", transition.Condition);
+            Assert.Equal(1, Labels(sketch.Root, transition).Single().Priority);
+            Assert.Empty(cs.NestedDiagram.Components.OfType<TransitionPriority>());
+        }
+
+        [Fact]
+        public void SegmentsLoopingThroughTunnelsHaveACycleAndNoDestination()
+        {
+            var sketch = new StateMachineSketch();
+            var cs = AddCompoundState(sketch.Root, "CS");
+            var first = AddTunnel(cs);
+            var second = AddTunnel(cs);
+            var outside = (Transition)sketch.Definition.WiringBehavior.CreateWire();
+            sketch.Root.AddContent(outside);
+            outside.ConnectTerminal(first.PrimaryOuterTerminal);
+            outside.ConnectTerminal(second.PrimaryOuterTerminal);
+            var inside = (Transition)sketch.Definition.WiringBehavior.CreateWire();
+            cs.NestedDiagram.AddContent(inside);
+            inside.ConnectTerminal(second.PrimaryInnerTerminals.Single());
+            inside.ConnectTerminal(first.PrimaryInnerTerminals.Single());
+            (first.PrimaryOuterTerminal.Direction, first.PrimaryInnerTerminals.Single().Direction) = (Direction.Output, Direction.Input);
+            (second.PrimaryOuterTerminal.Direction, second.PrimaryInnerTerminals.Single().Direction) = (Direction.Input, Direction.Output);
+
+            Assert.True(outside.HasCycle());
+            Assert.Null(outside.FinalSegment());
+            Assert.Null(outside.DestinationState);
+            Assert.Empty(outside.GetTransitionTree());
+        }
+    }
+}
