@@ -88,6 +88,8 @@ namespace FunctionalSafety.Tests
             var inner = AddCompoundState(cs.NestedDiagram, "Inner");
             var transition = Wire(b, c);
             var condition = Condition(transition, "DI0");
+            cs.RemoveInitialState();
+            c.IsInitial = true;
 
             using (var transaction = cs.Owner.TransactionManager.BeginTransaction("Removing Compound State"))
             {
@@ -97,11 +99,32 @@ namespace FunctionalSafety.Tests
 
             Assert.Null(cs.Owner);
             Assert.All(new Element[] { b, c, inner, transition, condition }, x => Assert.Same(sketch.Root, x.Owner));
-            Assert.Equal((true, false, false), (b.IsInitial, a.IsInitial, c.IsInitial));
+            Assert.Equal((true, false, false), (c.IsInitial, a.IsInitial, b.IsInitial));
             Assert.Same(c, transition.DestinationState);
             Assert.Equal("DI0", transition.Condition);
             Assert.Equal(1, Labels(sketch.Root, transition).Single().Priority);
             Assert.Empty(cs.NestedDiagram.Components.OfType<TransitionPriority>());
+        }
+
+        [Fact]
+        public void CommittingAResizeKeepsTheBorderNodesDocked()
+        {
+            var sketch = new StateMachineSketch();
+            var cs = AddCompoundState(sketch.Root, "CS");
+            var right = AddTunnel(cs);
+            right.Docking = BorderNodeDocking.Right;
+            right.EnsureDocking();
+            var left = AddTunnel(cs);
+            left.EnsureDocking();
+
+            using (var transaction = sketch.Definition.TransactionManager.BeginTransaction("Resize"))
+            {
+                cs.Bounds = new NationalInstruments.Core.SMRect(-50, 0, 450, 200);
+                transaction.Commit();
+            }
+
+            Assert.Equal(400 - (right.Width / 2), right.Left);
+            Assert.Equal(-50 - (left.Width / 2), left.Left);
         }
 
         [Fact]
@@ -111,16 +134,8 @@ namespace FunctionalSafety.Tests
             var cs = AddCompoundState(sketch.Root, "CS");
             var first = AddTunnel(cs);
             var second = AddTunnel(cs);
-            var outside = (Transition)sketch.Definition.WiringBehavior.CreateWire();
-            sketch.Root.AddContent(outside);
-            outside.ConnectTerminal(first.PrimaryOuterTerminal);
-            outside.ConnectTerminal(second.PrimaryOuterTerminal);
-            var inside = (Transition)sketch.Definition.WiringBehavior.CreateWire();
-            cs.NestedDiagram.AddContent(inside);
-            inside.ConnectTerminal(second.PrimaryInnerTerminals.Single());
-            inside.ConnectTerminal(first.PrimaryInnerTerminals.Single());
-            (first.PrimaryOuterTerminal.Direction, first.PrimaryInnerTerminals.Single().Direction) = (Direction.Output, Direction.Input);
-            (second.PrimaryOuterTerminal.Direction, second.PrimaryInnerTerminals.Single().Direction) = (Direction.Input, Direction.Output);
+            var outside = Wire(first.PrimaryOuterTerminal, second.PrimaryOuterTerminal);
+            Wire(second.PrimaryInnerTerminals.Single(), first.PrimaryInnerTerminals.Single());
 
             Assert.True(outside.HasCycle());
             Assert.Null(outside.FinalSegment());
