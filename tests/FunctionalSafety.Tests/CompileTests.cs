@@ -109,7 +109,7 @@ namespace FunctionalSafety.Tests
             var c = AddCompoundState(diagram, "C");
             var inner = AddState(c.NestedDiagram, "Inner", string.Empty);
             var blind = Tunnel(c);
-            var intoBlind = Wire(c.NestedDiagram, Out(inner, 1), blind.PrimaryInnerTerminals.First(), null);
+            var intoBlind = WireByHand(c.NestedDiagram, Out(inner, 1), blind.PrimaryInnerTerminals.First());
             ConfigureTunnels(blind);
             var enter = Tunnel(c);
             var commented = Wire(diagram, Out(b, 1), enter.PrimaryOuterTerminal, "misplaced");
@@ -123,8 +123,8 @@ namespace FunctionalSafety.Tests
             loopIn.PrimaryInnerTerminals.First().Direction = Direction.Input;
             loopOut.PrimaryOuterTerminal.Direction = Direction.Input;
             loopOut.PrimaryInnerTerminals.First().Direction = Direction.Output;
-            var loop = Wire(diagram, loopOut.PrimaryOuterTerminal, loopIn.PrimaryOuterTerminal, null);
-            Wire(d.NestedDiagram, loopIn.PrimaryInnerTerminals.First(), loopOut.PrimaryInnerTerminals.First(), null);
+            var loop = WireByHand(diagram, loopOut.PrimaryOuterTerminal, loopIn.PrimaryOuterTerminal);
+            WireByHand(d.NestedDiagram, loopIn.PrimaryInnerTerminals.First(), loopOut.PrimaryInnerTerminals.First());
 
             var outcome = await _host.CompileAsync(_definition, _directory, "Doc");
 
@@ -247,19 +247,34 @@ namespace FunctionalSafety.Tests
 
         private void ConfigureTunnels(params BorderNode[] tunnels) => _definition.TransitionBehavior.ConfigureTunnels(tunnels);
 
-        /// <summary>A transition made by the definition's wiring behaviour, placed on the diagram, then joined to its ends.</summary>
+        /// <summary>A transition drawn between two terminals as the editor's wiring tool does, or, with an end missing, placed on the diagram and joined to the end it has.</summary>
         private Transition Wire(Diagram diagram, Terminal from, Terminal to, string condition)
         {
-            var transition = (Transition)_definition.TransitionBehavior.CreateWire();
-            diagram.AddContent(transition);
-            foreach (var terminal in new[] { from, to }.Where(t => t != null))
+            Transition transition;
+            if (from != null && to != null)
             {
-                transition.ConnectTerminal(terminal);
+                transition = (Transition)WiringHelpers.Connect(from, to);
+            }
+            else
+            {
+                transition = WireByHand(diagram, from ?? to);
             }
 
             if (condition != null)
             {
                 transition.CreateComment<TransitionCondition>(transition.Segments.FirstOrDefault(), new SMPoint(0, 0)).Text = condition;
+            }
+
+            return transition;
+        }
+
+        private Transition WireByHand(Diagram diagram, params Terminal[] ends)
+        {
+            var transition = (Transition)_definition.TransitionBehavior.CreateWire();
+            diagram.AddContent(transition);
+            foreach (var terminal in ends)
+            {
+                transition.ConnectTerminal(terminal);
             }
 
             return transition;
