@@ -35,10 +35,10 @@ namespace FunctionalSafety.Tests
 
             var enteringTunnel = (BorderNode)entering.InputTerminals.Single().ConnectedTerminal.Owner;
             var leavingTunnel = (BorderNode)leaving.InputTerminals.Single().ConnectedTerminal.Owner;
-            Assert.Equal((Direction.Input, Direction.Output), (enteringTunnel.PrimaryOuterTerminal.Direction, enteringTunnel.PrimaryInnerTerminals.Single().Direction));
-            Assert.Equal((Direction.Output, Direction.Input), (leavingTunnel.PrimaryOuterTerminal.Direction, leavingTunnel.PrimaryInnerTerminals.Single().Direction));
-            Assert.Equal(Direction.Output, ownTunnel.PrimaryOuterTerminal.Direction);
-            Assert.Equal(Direction.Input, intoTunnel.PrimaryOuterTerminal.Direction);
+            Assert.Equal((Direction.Output, Direction.Input), (enteringTunnel.PrimaryOuterTerminal.Direction, enteringTunnel.PrimaryInnerTerminals.Single().Direction));
+            Assert.Equal((Direction.Input, Direction.Output), (leavingTunnel.PrimaryOuterTerminal.Direction, leavingTunnel.PrimaryInnerTerminals.Single().Direction));
+            Assert.Equal(Direction.Input, ownTunnel.PrimaryOuterTerminal.Direction);
+            Assert.Equal(Direction.Output, intoTunnel.PrimaryOuterTerminal.Direction);
             var outerEntering = sketch.Root.Wires.OfType<Transition>().Single(t => t.FinalSegment() == entering);
             Assert.Equal((b, a, "DI0"), ((State)outerEntering.DestinationState, (State)outerEntering.SourceStates.Single(), outerEntering.Condition));
             var innerLeaving = cs.NestedDiagram.Wires.OfType<Transition>().Single(t => t != leaving && t.FinalSegment() == leaving);
@@ -134,13 +134,26 @@ namespace FunctionalSafety.Tests
             var cs = AddCompoundState(sketch.Root, "CS");
             var first = AddTunnel(cs);
             var second = AddTunnel(cs);
-            var outside = Wire(first.PrimaryOuterTerminal, second.PrimaryOuterTerminal);
-            Wire(second.PrimaryInnerTerminals.Single(), first.PrimaryInnerTerminals.Single());
+            // Tunnels wired only to each other never settle their directions, so they are set as a leaving and an
+            // entering tunnel and the segments are joined by hand.
+            (first.PrimaryOuterTerminal.Direction, first.PrimaryInnerTerminals.Single().Direction) = (Direction.Input, Direction.Output);
+            (second.PrimaryOuterTerminal.Direction, second.PrimaryInnerTerminals.Single().Direction) = (Direction.Output, Direction.Input);
+            var outside = WireByHand(sketch, sketch.Root, first.PrimaryOuterTerminal, second.PrimaryOuterTerminal);
+            WireByHand(sketch, cs.NestedDiagram, second.PrimaryInnerTerminals.Single(), first.PrimaryInnerTerminals.Single());
 
             Assert.True(outside.HasCycle());
             Assert.Null(outside.FinalSegment());
             Assert.Null(outside.DestinationState);
             Assert.Empty(outside.GetTransitionTree());
+        }
+
+        private static Transition WireByHand(StateMachineSketch sketch, Diagram diagram, Terminal from, Terminal to)
+        {
+            var transition = (Transition)sketch.Definition.TransitionBehavior.CreateWire();
+            diagram.AddContent(transition);
+            transition.ConnectTerminal(from);
+            transition.ConnectTerminal(to);
+            return transition;
         }
     }
 }

@@ -585,7 +585,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Mod
                 if (borderNode.PrimaryInnerTerminals.First().Connected)
                 {
                     var dfirTunnel = dfirNode.CreateTunnel(
-                        TranslateDirection(borderNode.PrimaryOuterTerminal.Direction),
+                        TranslateDirection(borderNode.PrimaryInnerTerminals.First().Direction),
                         TunnelMode.LastValue,
                         TranslateDataType(borderNode.PrimaryOuterTerminal.DataType),
                         TranslateDataType(borderNode.PrimaryInnerTerminals.First().DataType));
@@ -598,7 +598,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Mod
                 {
                     // Bidirectional and unknown directions fall through, so such unwired border
                     // nodes are left unmapped.
-                    switch (borderNode.PrimaryOuterTerminal.Direction)
+                    switch (borderNode.PrimaryInnerTerminals.First().Direction)
                     {
                         case Src.Direction.Input:
                             MapTerminal(borderNode.PrimaryOuterTerminal, compoundStateTerminalInputNodeEnumerator.Current.InputTerminals.First());

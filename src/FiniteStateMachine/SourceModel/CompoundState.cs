@@ -134,14 +134,14 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
         public override IEnumerable<Element> ComponentsForGenerate(ElementGenerationOptions options)
         {
             // Priorities are written 1-based in the order of _orderedDestinations, and a
-            // destination with no matching border-node output is skipped without using up a
+            // destination with no matching border-node input is skipped without using up a
             // number, so the saved priorities stay contiguous.
             var index = 1;
 
             foreach (var state in _orderedDestinations)
             {
                 var s = state;
-                var t = BorderNodes?.SelectMany(b => b.OutputTerminals).FirstOrDefault(output =>
+                var t = BorderNodes?.SelectMany(b => b.InputTerminals).FirstOrDefault(output =>
                 {
                     // This searches for the first transition going to this destination, so if two
                     // transitions share a destination only one terminal is matched for both.
@@ -264,7 +264,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
             var index = 1;
             _transitionsForLoad.ForEach(t =>
             {
-                if (BorderNodes.SelectMany(b => b.OutputTerminals)
+                if (BorderNodes.SelectMany(b => b.InputTerminals)
                         .FirstOrDefault(term => t.SourceTerminalName == term.TerminalIdentifier)
                         ?.ConnectedTerminal?.Owner is Transition transition)
                 {
@@ -288,7 +288,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
                     b.InnerTerminals
                     .All(t => !t.Connected)
                     && b.PrimaryOuterTerminal.Connected
-                    && b.PrimaryOuterTerminal.Direction == Direction.Output)
+                    && b.PrimaryOuterTerminal.Direction == Direction.Input)
                 .Select(b => ((Terminal)b.PrimaryOuterTerminal).ConnectedTerminal.GetFirstAncestorOfType<Transition>())
                 .Where(t => t != null);
 
@@ -633,11 +633,11 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
             foreach (var borderNode in BorderNodes)
             {
                 // Only the first inner terminal of each border node is checked. Unconnected ones
-                // become compound-state terminal nodes for the compiler, keeping the border node's
-                // outer direction.
+                // become compound-state terminal nodes for the compiler, taking the direction of
+                // that inner terminal.
                 if (!borderNode.PrimaryInnerTerminals.First().Connected)
                 {
-                    CompilerDfir.CompoundStateTerminalNode.Create(compoundStateNode, DfirBuilder.TranslateDirection(borderNode.PrimaryOuterTerminal.Direction));
+                    CompilerDfir.CompoundStateTerminalNode.Create(compoundStateNode, DfirBuilder.TranslateDirection(borderNode.PrimaryInnerTerminals.First().Direction));
                 }
             }
 

@@ -79,10 +79,10 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
                         // to treat the wire as an input. This is to prevent 2 wires from back propogating towards
                         // each other.
                         Wire wire = borderTerminal.ConnectedWire;
-                        // A missing wire, a wire with no output terminals (it only feeds this one), or a
-                        // wire with a single terminal counts as feeding the border node. Two unresolved
+                        // A missing wire, a wire that already has output terminals, or a wire with
+                        // a single terminal counts as feeding the border node. Two unresolved
                         // wires therefore cannot both propagate backward toward each other.
-                        if (wire == null || !wire.OutputTerminals.Any() || (wire.Terminals).HasExactly(1))
+                        if (wire == null || wire.OutputTerminals.Any() || (wire.Terminals).HasExactly(1))
                         {
                             borderTerminal.Direction = Direction.Input;
                             borderNodeBeingTraversed.GetOppositePrimaryTerminals(borderTerminal).

@@ -194,9 +194,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
       BorderNodeTerminal oppositeTerminal =
         parentTunnel?.GetOppositePrimaryTerminals((BorderNodeTerminal)terminal.ConnectedTerminal).FirstOrDefault();
       
-      // Only a tunnel whose other side takes the transition in (an input) and is wired leads on to
-      // the segment before it; that segment's inputs are followed further back.
-      if (oppositeTerminal != null && oppositeTerminal.Direction == Direction.Input && oppositeTerminal.Connected)
+      // Only an output tunnel terminal that is wired inside leads on to an inner segment; that
+      // segment's inputs are followed further back.
+      if (oppositeTerminal != null && oppositeTerminal.Direction == Direction.Output && oppositeTerminal.Connected)
       {
         Transition connectedTransition = (oppositeTerminal.ConnectedTerminal?.Owner as Transition);
         return connectedTransition?.InputTerminals.SelectMany(t => GetSourceStateHelper(t, hash))
@@ -265,7 +265,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
       StateMachineTunnel parentTunnel = terminal?.ConnectedTerminal?.Owner as StateMachineTunnel;
       BorderNodeTerminal oppositeTerminal =
         parentTunnel?.GetOppositePrimaryTerminals((BorderNodeTerminal)terminal.ConnectedTerminal).FirstOrDefault();
-      if (oppositeTerminal != null && oppositeTerminal.Direction == Direction.Input && oppositeTerminal.Connected)
+      if (oppositeTerminal != null && oppositeTerminal.Direction == Direction.Output && oppositeTerminal.Connected)
       {
         Transition connectedTransition = (oppositeTerminal.ConnectedTerminal?.Owner as Transition);
         if (connectedTransition != null)
@@ -328,9 +328,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
       StateMachineTunnel parentTunnel = outputTerminal?.ConnectedTerminal?.Owner as StateMachineTunnel;
       BorderNodeTerminal oppositeTerminal =
         parentTunnel?.GetOppositePrimaryTerminals((BorderNodeTerminal) outputTerminal.ConnectedTerminal).FirstOrDefault();
-      // Only a tunnel whose other side passes the transition on (an output) wired to another segment
-      // is followed; otherwise this segment ends the chain.
-      if (oppositeTerminal != null && oppositeTerminal.Direction == Direction.Output && oppositeTerminal.Connected)
+      // Only a tunnel whose inner side is an input wired to another segment is followed; otherwise
+      // this segment ends the chain.
+      if (oppositeTerminal != null && oppositeTerminal.Direction == Direction.Input && oppositeTerminal.Connected)
         return (oppositeTerminal.ConnectedTerminal?.Owner as Transition)?.FinalSegmentHelper(hash, out hasCycle);
       return this;
     }

@@ -202,8 +202,8 @@ namespace NationalInstruments.SourceModel
         }
     }
 
-    /// <summary>An end of a wire. Its direction mirrors the node or border node terminal it is joined to (a wire's
-    /// input end takes data from a node's output).</summary>
+    /// <summary>An end of a wire. Its direction mirrors the node terminal it is joined to (a wire's input end takes
+    /// data from a node's output); at a border node it is the border terminal's own direction.</summary>
     public class WireTerminal : Terminal
     {
         public WireTerminal()
@@ -219,6 +219,11 @@ namespace NationalInstruments.SourceModel
                 if (connected == null)
                 {
                     return base.Direction;
+                }
+
+                if (connected is BorderNodeTerminal)
+                {
+                    return connected.Direction;
                 }
 
                 switch (connected.Direction)
