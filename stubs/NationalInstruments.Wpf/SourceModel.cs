@@ -72,14 +72,6 @@ namespace NationalInstruments.SourceModel
             public IEnumerable<Element> HitTest(Rect bounds) => Enumerable.Empty<Element>();
         }
 
-        extension(Structure structure)
-        {
-            /// <summary>Moves the structure's content to its owner's diagram and removes the structure.</summary>
-            public void TransferToParentDiagram()
-            {
-            }
-        }
-
         extension(BorderNode borderNode)
         {
             public void EnsureView(EnsureViewHints hints)
