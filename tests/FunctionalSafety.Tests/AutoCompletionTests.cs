@@ -27,16 +27,11 @@ namespace FunctionalSafety.Tests
             configuration.AddVariable();
             configuration.AddVariable();
             configuration.VariableChannels.Last().Name = "LightT";
-            Use(configuration.DigitalInputChannels.First(), "InputTestPulseConfiguration");
+            StateMachineSketch.Use(configuration.DigitalInputChannels.First(), "InputTestPulseConfiguration");
             configuration.DigitalInputChannels.First().ActiveConfiguration.Faults.Single(f => f.FullFaultName == "DI0.TestPulseFault").FailSafe = true;
-            Use(configuration.DigitalOutputChannels.First(), "BasicDigitalOutputConfiguration");
-            Use(configuration.AnalogChannels.First(), "TripleAnalogInputConfiguration");
+            StateMachineSketch.Use(configuration.DigitalOutputChannels.First(), "BasicDigitalOutputConfiguration");
+            StateMachineSketch.Use(configuration.AnalogChannels.First(), "TripleAnalogInputConfiguration");
             return document;
-        }
-
-        private static void Use(IOChannel channel, string configuration)
-        {
-            channel.SetConfiguration(channel.PossibleConfigurations.Single(c => c.GetType().Name == configuration));
         }
 
         private T Add<T>(T element)

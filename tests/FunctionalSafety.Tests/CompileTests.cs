@@ -38,22 +38,22 @@ namespace FunctionalSafety.Tests
         {
             _definition.SetModuleType(SafetyModuleType.NI9351);
             var configuration = _definition.Configuration;
-            Use(configuration.DigitalInputChannels.First(), "BasicDigitalInputConfiguration");
-            Use(configuration.AnalogChannels.First(), "SingleAnalogInputConfiguration");
+            StateMachineSketch.Use(configuration.DigitalInputChannels.First(), "BasicDigitalInputConfiguration");
+            StateMachineSketch.Use(configuration.AnalogChannels.First(), "SingleAnalogInputConfiguration");
             configuration.AddVariable();
             var diagram = _definition.RootDiagrams.First();
             var idle = AddState(diagram, "Idle", "DO0 = False");
-            var active = AddCompoundState(diagram, "Active");
+            var active = StateMachineSketch.AddCompoundState(diagram, "Active");
             var fault = AddState(diagram, "Fault", string.Empty);
             var heating = AddState(active.NestedDiagram, "Heating", "DO0 = True\nVar0 = 1");
-            var enter = Tunnel(active);
+            var enter = StateMachineSketch.AddTunnel(active);
             Wire(diagram, Out(idle, 1), enter.PrimaryOuterTerminal, null);
             Wire(active.NestedDiagram, enter.PrimaryInnerTerminals.First(), In(heating, 1), "DI0");
             ConfigureTunnels(enter);
             Wire(diagram, Out(idle, 2), In(fault, 1), "AI0 > 5");
-            var stop = Tunnel(active);
+            var stop = StateMachineSketch.AddTunnel(active);
             Wire(diagram, stop.PrimaryOuterTerminal, In(idle, 2), "!DI0");
-            var trip = Tunnel(active);
+            var trip = StateMachineSketch.AddTunnel(active);
             Wire(diagram, trip.PrimaryOuterTerminal, In(fault, 2), "AI0 > 9");
             ConfigureTunnels(stop, trip);
             active.UpdateTransitions();
@@ -106,19 +106,19 @@ namespace FunctionalSafety.Tests
             var dangling = Wire(diagram, Out(a, 3), null, null);
             var sourceless = Wire(diagram, null, In(b, 3), null);
 
-            var c = AddCompoundState(diagram, "C");
+            var c = StateMachineSketch.AddCompoundState(diagram, "C");
             var inner = AddState(c.NestedDiagram, "Inner", string.Empty);
-            var blind = Tunnel(c);
+            var blind = StateMachineSketch.AddTunnel(c);
             var intoBlind = WireByHand(c.NestedDiagram, Out(inner, 1), blind.PrimaryInnerTerminals.First());
             ConfigureTunnels(blind);
-            var enter = Tunnel(c);
+            var enter = StateMachineSketch.AddTunnel(c);
             var commented = Wire(diagram, Out(b, 1), enter.PrimaryOuterTerminal, "misplaced");
             Wire(c.NestedDiagram, enter.PrimaryInnerTerminals.First(), In(inner, 1), null);
             ConfigureTunnels(enter);
 
-            var d = AddCompoundState(diagram, "D");
-            var loopIn = Tunnel(d);
-            var loopOut = Tunnel(d);
+            var d = StateMachineSketch.AddCompoundState(diagram, "D");
+            var loopIn = StateMachineSketch.AddTunnel(d);
+            var loopOut = StateMachineSketch.AddTunnel(d);
             loopIn.PrimaryOuterTerminal.Direction = Direction.Output;
             loopIn.PrimaryInnerTerminals.First().Direction = Direction.Input;
             loopOut.PrimaryOuterTerminal.Direction = Direction.Input;
@@ -219,31 +219,16 @@ namespace FunctionalSafety.Tests
         private static IEnumerable<string> Transitions(JToken state) =>
             state["transitions"].Select(t => (string)t["expression"] + " -> " + (string)t["next_state"]);
 
-        private static void Use(IOChannel channel, string configuration) =>
-            channel.SetConfiguration(channel.PossibleConfigurations.First(c => c.GetType().Name == configuration));
-
         private static State AddState(Diagram diagram, string name, string actions)
         {
-            var state = State.Create(ElementCreateInfo.ForNew);
-            diagram.AddComponent(state);
-            state.Name = name;
+            var state = StateMachineSketch.AddState(diagram, name);
             state.SignalValues = actions;
             return state;
         }
 
-        private static CompoundState AddCompoundState(Diagram diagram, string name)
-        {
-            var state = CompoundState.Create(ElementCreateInfo.ForNew);
-            diagram.AddComponent(state);
-            state.Name = name;
-            return state;
-        }
+        private static Terminal Out(Node state, int number) => StateMachineSketch.T(state, "o" + number);
 
-        private static Terminal Out(Element state, int number) => state.Components.OfType<Terminal>().First(t => t.TerminalIdentifier == "o" + number);
-
-        private static Terminal In(Element state, int number) => state.Components.OfType<Terminal>().First(t => t.TerminalIdentifier == "i" + number);
-
-        private static BorderNode Tunnel(CompoundState state) => state.MakeDefaultBorderNode(state.Diagram, state.NestedDiagram, null, new StructureIntersection());
+        private static Terminal In(Node state, int number) => StateMachineSketch.T(state, "i" + number);
 
         private void ConfigureTunnels(params BorderNode[] tunnels) => _definition.TransitionBehavior.ConfigureTunnels(tunnels);
 
@@ -268,17 +253,7 @@ namespace FunctionalSafety.Tests
             return transition;
         }
 
-        private Transition WireByHand(Diagram diagram, params Terminal[] ends)
-        {
-            var transition = (Transition)_definition.TransitionBehavior.CreateWire();
-            diagram.AddContent(transition);
-            foreach (var terminal in ends)
-            {
-                transition.ConnectTerminal(terminal);
-            }
-
-            return transition;
-        }
+        private Transition WireByHand(Diagram diagram, params Terminal[] ends) => StateMachineSketch.WireByHand(_definition, diagram, ends);
 
         private void Edit(Action change)
         {

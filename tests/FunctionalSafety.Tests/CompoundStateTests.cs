@@ -138,22 +138,13 @@ namespace FunctionalSafety.Tests
             // entering tunnel and the segments are joined by hand.
             (first.PrimaryOuterTerminal.Direction, first.PrimaryInnerTerminals.Single().Direction) = (Direction.Input, Direction.Output);
             (second.PrimaryOuterTerminal.Direction, second.PrimaryInnerTerminals.Single().Direction) = (Direction.Output, Direction.Input);
-            var outside = WireByHand(sketch, sketch.Root, first.PrimaryOuterTerminal, second.PrimaryOuterTerminal);
-            WireByHand(sketch, cs.NestedDiagram, second.PrimaryInnerTerminals.Single(), first.PrimaryInnerTerminals.Single());
+            var outside = WireByHand(sketch.Definition, sketch.Root, first.PrimaryOuterTerminal, second.PrimaryOuterTerminal);
+            WireByHand(sketch.Definition, cs.NestedDiagram, second.PrimaryInnerTerminals.Single(), first.PrimaryInnerTerminals.Single());
 
             Assert.True(outside.HasCycle());
             Assert.Null(outside.FinalSegment());
             Assert.Null(outside.DestinationState);
             Assert.Empty(outside.GetTransitionTree());
-        }
-
-        private static Transition WireByHand(StateMachineSketch sketch, Diagram diagram, Terminal from, Terminal to)
-        {
-            var transition = (Transition)sketch.Definition.TransitionBehavior.CreateWire();
-            diagram.AddContent(transition);
-            transition.ConnectTerminal(from);
-            transition.ConnectTerminal(to);
-            return transition;
         }
     }
 }

@@ -30,12 +30,12 @@ namespace FunctionalSafety.Tests
             Definition.SetModuleType(moduleType);
             Host.Open(Definition, Path.Combine(Directory, "P.fsp"));
             Machine = Definition.RootDiagramsInUse.First();
-            A = AddState(Machine, "A");
-            B = AddState(Machine, "B");
+            A = StateMachineSketch.AddState(Machine, "A");
+            B = StateMachineSketch.AddState(Machine, "B");
             C = CompoundState.Create(ElementCreateInfo.ForNew);
             Machine.AddContent(C);
             C.Name = "C";
-            D = AddState(C.NestedDiagram, "D");
+            D = StateMachineSketch.AddState(C.NestedDiagram, "D");
             Transition = Definition.WiringBehavior.CreateWire();
             Machine.AddContent(Transition);
             Transition.ConnectTerminal(A.OutputTerminals.First());
@@ -100,13 +100,6 @@ namespace FunctionalSafety.Tests
             return path;
         }
 
-        private static State AddState(Diagram diagram, string name)
-        {
-            var state = State.Create(ElementCreateInfo.ForNew);
-            state.Name = name;
-            diagram.AddContent(state);
-            return state;
-        }
     }
 
     public class ErrorReflectionTests

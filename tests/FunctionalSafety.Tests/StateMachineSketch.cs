@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text.Json;
 using FunctionalSafety.Host;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SourceModel;
+using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model;
 using NationalInstruments.SourceModel;
 
 namespace FunctionalSafety.Tests
@@ -51,6 +52,23 @@ namespace FunctionalSafety.Tests
         public static Transition Wire(Terminal from, Terminal to) => (Transition)WiringHelpers.Connect(from, to);
 
         public static Transition Wire(State from, State to, int n = 1) => Wire(T(from, "o" + n), T(to, "i" + n));
+
+        /// <summary>A transition placed on the diagram by the definition's wiring behaviour and joined to the given ends by hand.</summary>
+        public static Transition WireByHand(FiniteStateMachineDefinition definition, Diagram diagram, params Terminal[] ends)
+        {
+            var transition = (Transition)definition.TransitionBehavior.CreateWire();
+            diagram.AddContent(transition);
+            foreach (var end in ends)
+            {
+                transition.ConnectTerminal(end);
+            }
+
+            return transition;
+        }
+
+        /// <summary>Chooses a channel's configuration by its class name.</summary>
+        public static void Use(IOChannel channel, string configuration) =>
+            channel.SetConfiguration(channel.PossibleConfigurations.Single(c => c.GetType().Name == configuration));
 
         public static TransitionCondition Condition(Transition transition, string text)
         {
