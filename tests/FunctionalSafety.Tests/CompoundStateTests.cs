@@ -72,6 +72,8 @@ namespace FunctionalSafety.Tests
 
             Assert.Equal("Mode", cs.Label.Text);
             Assert.Equal("Mode", cs.Name);
+            cs.Name = " Cycle Mode ";
+            Assert.Equal("Cycle Mode", cs.Name);
             Assert.Equal((true, false), (cs.IsInitial, a.IsInitial));
             Assert.Equal((true, false), (b.IsInitial, c.IsInitial));
             Assert.True(cs.HasInitialState(c));
@@ -104,6 +106,46 @@ namespace FunctionalSafety.Tests
             Assert.Equal("DI0", transition.Condition);
             Assert.Equal(1, Labels(sketch.Root, transition).Single().Priority);
             Assert.Empty(cs.NestedDiagram.Components.OfType<TransitionPriority>());
+        }
+
+        [Fact]
+        public void RemovingACompoundStateJoinsTheTransitionsThroughItsTunnelsAndDropsItsOwn()
+        {
+            var sketch = new StateMachineSketch();
+            var standby = AddState(sketch.Root, "Standby");
+            var armed = AddState(sketch.Root, "Armed");
+            var tripped = AddState(sketch.Root, "Tripped");
+            var cycling = AddCompoundState(sketch.Root, "Cycling");
+            var stroke = AddState(cycling.NestedDiagram, "Stroke");
+            var returnStroke = AddState(cycling.NestedDiagram, "ReturnStroke");
+            var comment = new NationalInstruments.MocCommon.SourceModel.Comment();
+            cycling.NestedDiagram.AddContent(comment);
+            Condition(Wire(standby, armed), "DI1");
+            Condition(Wire(armed, tripped, 2), "DI3");
+            Condition(Wire(armed, stroke), "DI2");
+            armed.SetTransitionPriority(stroke, 1);
+            Condition(Wire(stroke, returnStroke), "DI4");
+            Condition(Wire(returnStroke, standby, 2), "DI5");
+            Condition(Wire(AddTunnel(cycling).PrimaryOuterTerminal, T(tripped, "i1")), "DI6");
+            Condition(Wire(AddTunnel(cycling).PrimaryOuterTerminal, T(armed, "i3")), "DI7");
+            Assert.True(sketch.Compile().Outcome.Succeeded);
+
+            using (var transaction = sketch.Definition.TransactionManager.BeginTransaction("Removing Compound State"))
+            {
+                cycling.TransferToParentDiagram();
+                transaction.Commit();
+            }
+
+            Assert.Same(sketch.Root, comment.Owner);
+            Assert.All(sketch.Root.Wires.SelectMany(w => w.Terminals), end => Assert.Same(sketch.Root, end.ConnectedTerminal?.Owner.Owner));
+            Assert.Equal(5, sketch.Root.Components.OfType<TransitionPriority>().Count(p => p.Visible));
+            Assert.DoesNotContain(sketch.Root.Components.OfType<TransitionPriority>(), p => p.SourceState == cycling);
+            Assert.Equal("Stroke,Tripped", Names(armed));
+            var (outcome, machine) = sketch.Compile();
+            Assert.True(outcome.Succeeded, string.Join("; ", outcome.Messages.Select(m => m.Message.Descriptor.MessageKey)));
+            Assert.Equal(new[] { "/Stroke DI2", "/Tripped DI3" }, JsonTransitions(machine.Value, "Armed"));
+            Assert.Equal(new[] { "/Standby DI5" }, JsonTransitions(machine.Value, "ReturnStroke"));
+            Assert.Equal(new[] { "/ReturnStroke DI4" }, JsonTransitions(machine.Value, "Stroke"));
         }
 
         [Fact]

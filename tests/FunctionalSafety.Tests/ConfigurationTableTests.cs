@@ -315,7 +315,7 @@ namespace FunctionalSafety.Tests
         }
 
         [Fact]
-        public void FailSafeFlagsOfOtherFaultsLiveOnTheirConfigurationAndAWarningShowsOnlyItsName()
+        public void FailSafeFlagsOfOtherFaultsLiveOnTheirConfigurationAndAWarningShowsOnlyItsNameAndKeepsIt()
         {
             var definition = NewDocument();
             var di0 = Channel(definition, "DI0");
@@ -335,6 +335,8 @@ namespace FunctionalSafety.Tests
             var warning = FaultRow(ai0, "DiscrepancyWarning");
             Assert.Equal(ChannelType.FaultOrWarning, warning.GetValue(ColumnManager.ChannelTypeColumn));
             Assert.All(ColumnManager.OrderedFaultConfigurationColumns.Skip(1), col => Assert.Null(warning.GetValue(col)));
+            var table = Table(definition);
+            Assert.Empty(table.SetValue(RowOf(table, ai0.ChannelFaultsAndWarnings.Single(w => w.RowContent == warning)), ColumnManager.NameColumn, "LevelWarn"));
         }
 
         [Fact]

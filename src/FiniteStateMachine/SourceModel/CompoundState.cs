@@ -141,15 +141,15 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
             foreach (var state in _orderedDestinations)
             {
                 var s = state;
-                var t = BorderNodes?.SelectMany(b => b.InputTerminals).FirstOrDefault(output =>
+                var t = BorderNodes?.SelectMany(b => b.InputTerminals).FirstOrDefault(borderInput =>
                 {
                     // This searches for the first transition going to this destination, so if two
                     // transitions share a destination only one terminal is matched for both.
                     var c = Transitions?.FirstOrDefault(y => y?.DestinationState?.Equals(s) is true);
-                    return c != null && c.InputTerminals.Select(input => input?.ConnectedTerminal).Contains(output);
+                    return c != null && c.InputTerminals.Select(input => input?.ConnectedTerminal).Contains(borderInput);
                 });
 
-                // A destination whose transition is no longer reachable from a border-node output
+                // A destination whose transition is no longer reachable from a border-node input
                 // produces no record and is dropped from the saved order.
                 if (t != null)
                 {
@@ -494,8 +494,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
             set
             {
                 var oldName = Name;
-                // Comparison and validation use the trimmed name, but a valid name is written to
-                // the label untrimmed while _name stores the trimmed form.
+                // Comparison, validation, the label and _name all use the trimmed name.
                 var newName = value.Trim();
 
                 if (oldName != newName)
@@ -518,7 +517,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
 
                         if (Label != null)
                         {
-                            Label.Text = value;
+                            Label.Text = newName;
                         }
 
                         _name = newName;
@@ -668,16 +667,36 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
         }
 
         /// <summary>
-        /// Removes this compound state and keeps its content: its states, compound states and transitions (with their
-        /// conditions) move to the diagram that owns it, its initial state first so that it takes over when this
-        /// compound state was the initial one.
+        /// Removes this compound state and keeps its content: everything on its diagram but the priority labels (which
+        /// the transitions make anew) moves to the diagram that owns it, its initial state first so that it takes over
+        /// when this compound state was the initial one. A transition through a tunnel keeps the segment leaving the
+        /// tunnel, which holds its condition, now starting where the segment entering the tunnel started; the
+        /// transitions of this compound state itself go with it.
         /// </summary>
         public void TransferToParentDiagram()
         {
             var parentDiagram = (Diagram)Owner;
+            foreach (var tunnel in BorderNodes.ToList())
+            {
+                var ends = tunnel.Terminals.Select(t => t.ConnectedTerminal).Where(end => end != null).ToList();
+                var entering = ends.FirstOrDefault(end => end.Direction == Direction.Output)?.Owner as Wire;
+                var leaving = ends.FirstOrDefault(end => end.Direction == Direction.Input);
+                if (entering != null && leaving != null)
+                {
+                    var source = entering.InputTerminals.FirstOrDefault()?.ConnectedTerminal;
+                    leaving.ConnectTo(source);
+                    entering.DeleteWire();
+                    ((Transition)leaving.Owner).AddPriority(source?.GetFirstAncestorOfType<IState>());
+                }
+                else
+                {
+                    ends.ForEach(end => ((Wire)end.Owner).DeleteWire());
+                }
+            }
+
             Delete();
             NestedDiagram.Components.OfType<Content>()
-                .Where(c => c is IState || c is Transition || c is TransitionCondition)
+                .Where(c => !(c is TransitionPriority))
                 .OrderBy(c => !(c is IState state && state.IsInitial))
                 .ToList()
                 .ForEach(parentDiagram.AddContent);

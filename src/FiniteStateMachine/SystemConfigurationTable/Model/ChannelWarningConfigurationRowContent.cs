@@ -18,6 +18,11 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
 
         public IOChannel OwningChannel => ChannelModel.Channel;
 
+        /// <summary>
+        /// The warning name is never editable, as a fault's is not.
+        /// </summary>
+        public override bool IsEditable(IDataColumn column) => !column.Equals(ColumnManager.NameColumn) && base.IsEditable(column);
+
         public override object GetValue(IDataColumn column)
         {
             if (column == ColumnManager.NameColumn || column == ColumnManager.HardwareNameColumn || column == ColumnManager.ChannelTypeColumn)
