@@ -7,6 +7,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SourceModel;
 using NationalInstruments.Compiler;
@@ -108,12 +109,16 @@ namespace FunctionalSafety.Host
             return new CompileOutcome(succeeded, messages);
         }
 
-        /// <summary>The text of a message's descriptor, from the error text provider exported for its resource dictionary.</summary>
-        public string MessageText(MessageDescriptor descriptor)
+        /// <summary>
+        /// The text of a message's descriptor, from the error text provider exported for its resource dictionary, its
+        /// placeholders ({0}, {1}, ...) filled from the message's attribute values in the order they were added.
+        /// </summary>
+        public string MessageText(MessageDescriptor descriptor, IEnumerable<KeyValuePair<string, string>> attributes = null)
         {
             var provider = Container.GetExports<IProvideCompilerErrorText, IDictionary<string, object>>()
                 .FirstOrDefault(e => e.Metadata.TryGetValue("ResourceDictionary", out var name) && (string)name == descriptor.ResourceDictionaryName);
-            return provider?.Value.Descriptions.GetString(descriptor.MessageKey, CultureInfo.CurrentUICulture) ?? descriptor.MessageKey;
+            var text = provider?.Value.Descriptions.GetString(descriptor.MessageKey, CultureInfo.CurrentUICulture) ?? descriptor.MessageKey;
+            return Regex.Replace(text, @"\{(\d+)\}", m => attributes?.ElementAtOrDefault(int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)).Value ?? m.Value);
         }
     }
 

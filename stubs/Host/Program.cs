@@ -75,7 +75,7 @@ namespace FunctionalSafety.Host
             foreach (var message in outcome.Messages)
             {
                 var attributes = string.Concat(message.Message.Attributes.Select(a => " [" + a.Key + " " + a.Value + "]"));
-                Console.WriteLine(message.Message.Severity + ": " + host.MessageText(message.Message.Descriptor) + attributes + " on " + Describe(message.Element));
+                Console.WriteLine(message.Message.Severity + ": " + host.MessageText(message.Message.Descriptor, message.Message.Attributes) + attributes + " on " + Describe(message.Element));
             }
 
             Console.WriteLine(outcome.Succeeded ? "compile succeeded" : "compile failed");

@@ -126,7 +126,9 @@ namespace FunctionalSafety.Tests
                 (-275, "/analog_inputs/2:AI2", null)));
 
             Assert.Same(doc.Definition, Single(messages, FiniteStateMachineCommonErrorMessage.InternalError).Element);
-            Assert.Same(doc.Definition, Single(messages, FiniteStateMachineCommonErrorMessage.FileReadError).Element);
+            var fileRead = Single(messages, FiniteStateMachineCommonErrorMessage.FileReadError);
+            Assert.Same(doc.Definition, fileRead.Element);
+            Assert.Equal("Error reading file '{0}': {1}.", doc.Host.MessageText(fileRead.Message.Descriptor, fileRead.Message.Attributes));
             Assert.Same(doc.Definition, Single(messages, FiniteStateMachineCommonErrorMessage.InvalidOutputDrive).Element);
             Assert.Same(doc.Definition, Single(messages, FiniteStateMachineCommonErrorMessage.NoWritableSignal).Element);
 
@@ -138,6 +140,7 @@ namespace FunctionalSafety.Tests
             Assert.Same(doc.A, state.Element);
             Assert.Equal("A", Attributes(state)["State Name"]);
             Assert.Equal("State Machine 1", Attributes(state)["State Machine Name"]);
+            Assert.Equal("State 'A' is declared more than once.", doc.Host.MessageText(state.Message.Descriptor, state.Message.Attributes));
             Assert.Same(doc.C, Single(messages, FiniteStateMachineCommonErrorMessage.TimersExhausted).Element);
             Assert.Same(doc.D, Single(messages, FiniteStateMachineCommonErrorMessage.SignalNameUsedMultipleTimes).Element);
 
