@@ -40,6 +40,13 @@ namespace FunctionalSafety.Host
                 return 2;
             }
 
+            var folder = Path.GetDirectoryName(Path.GetFullPath(path));
+            if (!Directory.Exists(folder))
+            {
+                Console.Error.WriteLine("no such folder: " + folder);
+                return 1;
+            }
+
             var host = new PluginHost();
             var definition = (FiniteStateMachineDefinition)host.CreateDocument();
             definition.SetModuleType(ModuleCapabilities.GetModuleTypeFromModuleNumberString(moduleNumber));

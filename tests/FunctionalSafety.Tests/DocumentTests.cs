@@ -241,6 +241,10 @@ namespace FunctionalSafety.Tests
             Assert.Equal(2, await Program.Main(new[] { "new", refused, "9352" }));
             Assert.Equal(2, await Program.Main(new[] { "new" }));
             Assert.False(File.Exists(refused));
+
+            var noFolder = Path.Combine(Path.GetDirectoryName(refused), "nodir");
+            Assert.Equal(1, await Program.Main(new[] { "new", Path.Combine(noFolder, "X.fsp") }));
+            Assert.False(Directory.Exists(noFolder));
         }
     }
 }
