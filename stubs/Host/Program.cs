@@ -40,6 +40,13 @@ namespace FunctionalSafety.Host
                 return 2;
             }
 
+            var folder = Path.GetDirectoryName(Path.GetFullPath(path));
+            if (!Directory.Exists(folder))
+            {
+                Console.Error.WriteLine("no such folder: " + folder);
+                return 1;
+            }
+
             var host = new PluginHost();
             var definition = (FiniteStateMachineDefinition)host.CreateDocument();
             definition.SetModuleType(ModuleCapabilities.GetModuleTypeFromModuleNumberString(moduleNumber));
@@ -75,7 +82,7 @@ namespace FunctionalSafety.Host
             foreach (var message in outcome.Messages)
             {
                 var attributes = string.Concat(message.Message.Attributes.Select(a => " [" + a.Key + " " + a.Value + "]"));
-                Console.WriteLine(message.Message.Severity + ": " + host.MessageText(message.Message.Descriptor) + attributes + " on " + Describe(message.Element));
+                Console.WriteLine(message.Message.Severity + ": " + host.MessageText(message.Message.Descriptor, message.Message.Attributes) + attributes + " on " + Describe(message.Element));
             }
 
             Console.WriteLine(outcome.Succeeded ? "compile succeeded" : "compile failed");
