@@ -40,9 +40,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
             editor.Text = parameter.Text ?? string.Empty;
             editor.LostKeyboardFocus += (sender, e) =>
             {
-                parameter.Text = editor.Text;
                 if (context.Command.CanExecute(parameter))
                 {
+                    parameter.Text = editor.Text;
                     context.Command.Execute(parameter);
                 }
             };
