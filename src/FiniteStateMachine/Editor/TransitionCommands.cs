@@ -58,9 +58,14 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
                 return;
             }
 
-            using (IActiveTransaction transaction = ((Element)sourceState).TransactionManager.BeginTransaction("Set Transition Priority", TransactionPurpose.User))
+            var stateElement = (Element)sourceState;
+            using (IActiveTransaction transaction = stateElement.TransactionManager.BeginTransaction("Set Transition Priority", TransactionPurpose.User))
             {
+                int oldPriority = sourceState.GetTransitionPriority(destinationState);
                 sourceState.SetTransitionPriority(destinationState, priority);
+                // Enlisting the old and new priority lets undo and redo set the order back and forth.
+                stateElement.TransactionRecruiter.EnlistPropertyItem(stateElement, TransitionPriority.PriorityPropertyName, oldPriority, priority,
+                    (p, _) => sourceState.SetTransitionPriority(destinationState, p), TransactionHints.Semantic);
                 transaction?.Commit();
             }
         }
