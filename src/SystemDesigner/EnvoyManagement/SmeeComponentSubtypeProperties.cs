@@ -1,3 +1,4 @@
+using NationalInstruments.CompactRio.FunctionalSafety.Common;
 using NationalInstruments.Core;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
@@ -12,7 +13,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.SystemDesigner.EnvoyMa
     internal class SmeeComponentSubtypeProperties : Content, IProvideComponentProperties
     {
         private const string XmlElementNameString = @"SmeeComponentSubtypeProperties";
-        public override System.Xml.Linq.XName XmlElementName => System.Xml.Linq.XName.Get(XmlElementNameString, "http://www.ni.com/CompactRio/FunctionalSafety/Common");
+        public override System.Xml.Linq.XName XmlElementName => System.Xml.Linq.XName.Get(XmlElementNameString, FunctionalSafetyNamespaceSchema.ParsableNamespaceName);
 
         public bool IsPersisted
         {
