@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SourceModel;
 using NationalInstruments.SourceModel;
 using Xunit;
@@ -187,6 +188,12 @@ namespace FunctionalSafety.Tests
             Assert.Null(outside.FinalSegment());
             Assert.Null(outside.DestinationState);
             Assert.Empty(outside.GetTransitionTree());
+            Assert.Equal(string.Empty, outside.Condition);
+            Assert.Null(outside.ValidComment);
+
+            // Settling them leaves them unresolved and ends.
+            Assert.True(Task.Run(() => sketch.Definition.TransitionBehavior.ConfigureTunnels(new[] { first, second })).Wait(5000));
+            Assert.Equal(Direction.InOut, first.PrimaryOuterTerminal.Direction);
         }
     }
 }

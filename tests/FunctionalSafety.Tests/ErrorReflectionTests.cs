@@ -166,6 +166,19 @@ namespace FunctionalSafety.Tests
             Assert.Equal(MessageSeverity.Error, unknown.Message.Severity);
         }
 
+        [Fact]
+        public async Task AnErrorWithoutParametersAndAReportWithoutAnErrorListAreRead()
+        {
+            var doc = new SmeeTestDocument();
+            var noParameters = Path.Combine(doc.Directory, "no_parameters.json");
+            File.WriteAllText(noParameters, "{\"Error\":[{\"ErrorNumber\":-277,\"ErrorText\":\"t\",\"Location\":\"/State Machine 1/A\"}]}");
+            Assert.Same(doc.A, Single(await doc.ReflectAsync(noParameters), FiniteStateMachineCommonErrorMessage.StateNameReused).Element);
+
+            var noErrorList = Path.Combine(doc.Directory, "no_error_list.json");
+            File.WriteAllText(noErrorList, "{}");
+            Assert.Empty(await doc.ReflectAsync(noErrorList));
+        }
+
         [Theory]
         [InlineData("no location")] // no location pattern matches
         [InlineData("/State Machine 1/Z")] // a state location that names no state

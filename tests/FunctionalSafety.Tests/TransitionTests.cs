@@ -4,6 +4,7 @@ using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Compile
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SourceModel;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model;
 using NationalInstruments.Core;
+using NationalInstruments.FunctionalSafetyPlugin.Moc.SourceModel;
 using NationalInstruments.SourceModel;
 using Xunit;
 using static FunctionalSafety.Tests.StateMachineSketch;
@@ -47,6 +48,28 @@ namespace FunctionalSafety.Tests
             Assert.Equal(1, Assert.Single(sketch.Root.Components.OfType<TransitionPriority>()).Priority);
             Assert.Empty(Labels(sketch.Root, toC));
             Assert.Same(toB, Assert.Single(a.Transitions));
+        }
+
+        [Fact]
+        public void UndoingTheDeletionOfAPriorityLabelRestoresItsPriority()
+        {
+            var sketch = new StateMachineSketch();
+            var a = AddState(sketch.Root, "A");
+            var b = AddState(sketch.Root, "B");
+            var c = AddState(sketch.Root, "C");
+            Wire(a, b);
+            var toC = Wire(a, c, 2);
+            a.SetTransitionPriority(c, 1);
+            using (var transaction = sketch.Definition.TransactionManager.BeginTransaction("Delete"))
+            {
+                Labels(sketch.Root, toC).Single().Delete();
+                transaction.Commit();
+            }
+
+            ((TransactionManager)sketch.Definition.TransactionManager).Undo();
+
+            Assert.Equal("C,B", Names(a));
+            Assert.Equal(1, a.GetTransitionPriority(c));
         }
 
         [Fact]
@@ -107,6 +130,16 @@ namespace FunctionalSafety.Tests
             Assert.Equal(3, Labels(sketch.Root, toD).Single().Priority);
             Assert.Equal(0, a.GetTransitionPriority(a));
             Assert.Equal(0, a.GetTransitionPriority(null));
+        }
+
+        [Fact]
+        public void ARouteHintBetweenTwoPointsLeavesTowardTheEnd()
+        {
+            var root = new StateMachineSketch().Root;
+
+            var hint = new TransitionWiringBehavior().GetWireRouteHintFromPoints(new DiagramPoint(root, new SMPoint(0, 0)), new DiagramPoint(root, new SMPoint(30, 10)));
+
+            Assert.Equal(WireRouteDirections.StartRight | WireRouteDirections.StartDown, hint.Directions);
         }
 
         [Fact]

@@ -527,9 +527,8 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
     public Task UpdateDiagramWithNewSignalName(string oldName, string newName)
     {
       // The word boundaries stop partial names from matching, so renaming A leaves AB untouched.
-      // The old name goes into the pattern without escaping, so any regex characters in it act as
-      // pattern syntax.
-      System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"\b" + oldName + @"\b");
+      // The old name is escaped, so any regex characters in it match only themselves.
+      System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"\b" + System.Text.RegularExpressions.Regex.Escape(oldName) + @"\b");
 
       var states = GetDescendantsBreadthFirst().OfType<IState>();
 

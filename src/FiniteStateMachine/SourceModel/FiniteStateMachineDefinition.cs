@@ -64,9 +64,13 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
             borderNodesToBackwardTraverse.ForEach(tunnel =>
                 tunnel.Terminals.ForEach(terminal => terminal.Direction = Direction.InOut));
 
-            while (borderNodesToBackwardTraverse.Count > 0)
+            // The nodes requeued in a row with no terminal resolved; once every queued node is one
+            // of them, a whole round changed nothing and the rest stay InOut.
+            int unchangedRequeues = 0;
+            while (borderNodesToBackwardTraverse.Count > unchangedRequeues)
             {
                 BorderNode borderNodeBeingTraversed = borderNodesToBackwardTraverse.Dequeue();
+                int unresolvedTerminals = borderNodeBeingTraversed.Terminals.Count(t => t.Direction == Direction.InOut);
 
                 // Only unresolved terminals are examined; terminals already set to Input or Output
                 // are left alone.
@@ -97,6 +101,11 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
                             : Direction.Output;
                     }
                 });
+
+                if (borderNodeBeingTraversed.Terminals.Count(t => t.Direction == Direction.InOut) < unresolvedTerminals)
+                    unchangedRequeues = 0;
+                else if (borderNodeBeingTraversed.Terminals.Any(t => t.Connected && t.Direction == Direction.InOut))
+                    unchangedRequeues++;
 
                 // A node goes back on the queue while any connected terminal is still InOut, so it
                 // is retried after its neighbours resolve. Unconnected InOut terminals do not keep

@@ -349,12 +349,12 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
     /// <summary>
     /// Gets the first segment's text as a <see cref="string"/>.
     /// </summary>
-    public string Condition => SupportsCondition ? Comment?.Text ?? String.Empty : FinalSegment().Condition;
+    public string Condition => SupportsCondition ? Comment?.Text ?? String.Empty : FinalSegment()?.Condition ?? String.Empty;
 
     /// <summary>
     /// Gets the first segment of the <see cref="Transition"/>'s comment as a <see cref="WireComment"/>.
     /// </summary>
-    public WireComment ValidComment => FinalSegment().Comment;
+    public WireComment ValidComment => FinalSegment()?.Comment;
 
     /// <summary>
     /// The language for which code completion will be provided

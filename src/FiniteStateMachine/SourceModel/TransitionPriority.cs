@@ -185,7 +185,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
         protected override void OnDeleting()
         {
             // Old and new values are both the current priority, so one callback can restore the
-            // priority on redo and drop the destination on undo.
+            // priority on undo and drop the destination on redo.
             TransactionRecruiter.EnlistPropertyItem(
                 this,
                 PriorityPropertyName,
@@ -193,7 +193,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
                 this.Priority,
                 (value, reason) =>
                 {
-                    if (reason == TransactionItemCallbackReason.Redo)
+                    if (reason == TransactionItemCallbackReason.Undo)
                     {
                         SourceState.SetTransitionPriority(this.DestinationState, value);
                         SourceState.UpdateTransitions();

@@ -17,8 +17,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
             : base(parentDiagram)
         {
             // Null or empty input gives an empty list. Otherwise the input is split on '\n', empty
-            // entries are removed, and each remaining entry is trimmed. An entry of only spaces
-            // survives as an empty string, because the trim comes after the removal.
+            // and blank entries are removed, and each remaining entry is trimmed.
             if (string.IsNullOrEmpty(actions))
             {
                 ActionList = new List<string>();
@@ -26,7 +25,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
             else
             {
                 List<string> actionList = actions.Split('\n').ToList();
-                ListHelper.RemoveWhere(actionList, string.IsNullOrEmpty);
+                ListHelper.RemoveWhere(actionList, string.IsNullOrWhiteSpace);
                 ActionList = new List<string>();
                 foreach (string s in actionList)
                 {

@@ -40,7 +40,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Com
         {
             // LongPathFile is used so that paths longer than the classic Windows limit can still
             // be opened.
-            FileStream file = LongPathFile.Open(filePath, FileMode.Open);
+            using FileStream file = LongPathFile.Open(filePath, FileMode.Open);
             SmeeCompileErrors errors = Serializer.ReadObject(file) as SmeeCompileErrors;
             file.Close();
             return errors;

@@ -46,7 +46,8 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Com
         private ErrorReflectionVisitor CreateErrorReflector()
         {
             var reflectors = new List<IFiniteStateMachineErrorReflector>();
-            foreach (SmeeErrorJson error in _errorJson.Errors)
+            // A report without the error list reads as one without errors.
+            foreach (SmeeErrorJson error in _errorJson?.Errors ?? new List<SmeeErrorJson>())
             {
                 var reflector = CreateReflector(error);
                 if (reflector != null)

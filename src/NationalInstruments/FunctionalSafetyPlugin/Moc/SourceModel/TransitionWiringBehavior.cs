@@ -118,13 +118,13 @@ namespace NationalInstruments.FunctionalSafetyPlugin.Moc.SourceModel
         {
             // Brings the end point into the start point's diagram so both coordinates share one
             // origin before they are subtracted.
-            endPoint.TransformTo(startPoint.Diagram);
+            endPoint = endPoint.TransformTo(startPoint.Diagram);
             var dx = endPoint.Point.X - startPoint.Point.X;
             var dy = endPoint.Point.Y - startPoint.Point.Y;
-            // The preview's end point is measured against its start point here, so the offset is
-            // negated to give the directions leaving the start. Example: end 30 right and 10 below
-            // gives dx 30, dy 10, passed as -30, -10.
-            return new WireRouteHint(GetPointDirections(-dx, -dy));
+            // GetPointDirections reads a positive dy as up while diagram Y grows downward, so only
+            // the vertical offset is negated. Example: end 30 right and 10 below gives dx 30, dy 10,
+            // passed as 30, -10.
+            return new WireRouteHint(GetPointDirections(dx, -dy));
         }
 
         /// <inheritdoc />

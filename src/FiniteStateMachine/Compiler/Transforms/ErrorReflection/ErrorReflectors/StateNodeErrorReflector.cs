@@ -31,7 +31,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Com
             }
 
             return Regex.IsMatch(path, ErrorReflectionLocationHelpers.SimpleStateRegexString) && 
-                !jsonError.Parameters.Any(p => p.ParameterText.Contains(ExpressionString));
+                !(jsonError.Parameters?.Any(p => p.ParameterText.Contains(ExpressionString)) ?? false);
         }
 
         public override void ReflectError(Node target)
