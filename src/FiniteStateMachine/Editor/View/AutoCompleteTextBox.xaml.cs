@@ -95,7 +95,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
                     _typed = _typed.Substring(0, _typed.Length - 1);
 
                 if (lastChar == ".")
-                    AutoCompletePopup.Visibility = Visibility.Hidden;
+                    AutoCompletePopup.IsOpen = false;
                 return;
             }
             // Checks the list's Visibility, not the popup's IsOpen, so the list's visibility
@@ -126,6 +126,8 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
             AutoCompletePopup.PlacementTarget = TextBox;
             AutoCompletePopup.PlacementRectangle = placementRect;
             AutoCompletePopup.IsOpen = true;
+            // The list may have been hidden by an earlier key, so it is shown again with the popup.
+            AutoCompleteListBox.Visibility = Visibility.Visible;
             AutoCompleteListBox.SelectedIndex = 0;
         }
     }

@@ -122,9 +122,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
                         // first display matches the stored collapsed state.
                         if (FiniteStateMachineRootStateMachine.SignalsCollapsed)
                         {
-                            // The text box shows the ellipsis at this point, so this tooltip holds
-                            // the ellipsis and not the full signal values.
-                            _defaultSignalsAdorner.ToolTip = _defaultSignalsTextBox.Text;
+                            // The text box shows the ellipsis at this point, so the tooltip takes
+                            // the full signal values from the model.
+                            _defaultSignalsAdorner.ToolTip = FiniteStateMachineRootStateMachine.SignalValues;
                             _defaultSignalsTextBox.IsEnabled = false;
                         }
                         else
@@ -163,12 +163,12 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
                             adornerLayerMap.Remove(_defaultSignalsAdorner);
                         }
                     }
-
-                    // Clearing these fields lets the next OnViewLoaded build fresh adorners.
-                    _defaultSignalsAdorner = null;
-                    _defaultSignalsTextBox = null;
-                    _buttonAdorner = null;
                 }
+
+                // Clearing these fields lets the next OnViewLoaded build fresh adorners.
+                _defaultSignalsAdorner = null;
+                _defaultSignalsTextBox = null;
+                _buttonAdorner = null;
 
                 _rootDiagramControl = null;
             }
@@ -201,6 +201,12 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
                     {
                         _defaultSignalsAdorner.Visibility = Visibility.Visible;
                         _buttonAdorner.Visibility = Visibility.Visible;
+                    }
+
+                    // A collapsed panel shows the values only in its tooltip, so it follows them.
+                    if (FiniteStateMachineRootStateMachine.SignalsCollapsed)
+                    {
+                        _defaultSignalsAdorner.ToolTip = FiniteStateMachineRootStateMachine.SignalValues;
                     }
 
                     // CollapsibleSignalValues raises no change notification of its own, so the

@@ -105,7 +105,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
                     // Border brush follows this view model's BorderBrush, which OnViewLoaded sets
                     // from the transition's data type; the gray brush is only the initial value.
                     BindingOperations.SetBinding(_transitionTextControl, WireCommentControl.CommentBorderBrushProperty, new Binding("BorderBrush"));
-                    _transitionTextControl.CommentBorderBrush = PlatformBrushes.NIGrayBrush;
+                    _transitionTextControl.SetCurrentValue(WireCommentControl.CommentBorderBrushProperty, PlatformBrushes.NIGrayBrush);
                     _transitionTextControl.Editor.IsEnabled = true;
                     // Every change of keyboard focus inside the editor resets the caret to offset
                     // 0.

@@ -59,7 +59,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
                     var binding = new Binding(nameof(TransitionPriority.Priority)) { Mode = BindingMode.OneWay };
                     _transitionTextControl.TextBox.SetBinding(TextBox.TextProperty, binding);
                     _transitionTextControl.SetBinding(WireCommentControl.CommentBorderBrushProperty, new Binding("BorderBrush"));
-                    _transitionTextControl.CommentBorderBrush = PlatformBrushes.NIGrayBrush;
+                    _transitionTextControl.SetCurrentValue(WireCommentControl.CommentBorderBrushProperty, PlatformBrushes.NIGrayBrush);
                     // A gray neutral background sets the read-only priority apart from the white
                     // editable condition.
                     _transitionTextControl.CommentBackgroundBrush = PlatformBrushes.NIGrayNeutral68;

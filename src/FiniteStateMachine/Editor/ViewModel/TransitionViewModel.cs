@@ -512,10 +512,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
                     SMPoint commentLocation = manhattanWireSegment.Orientation == SpatialOrientation.Horizontal
                         ? new SMPoint((manhattanWireSegment.Left + manhattanWireSegment.Right) / 2.0f, manhattanWireSegment.Top)
                         : new SMPoint(manhattanWireSegment.Left, (manhattanWireSegment.Top + manhattanWireSegment.Bottom) / 2.0f);
-                    // When only a condition or priority is selected, no transition view model is
-                    // found here and nothing is created.
-                    TransitionViewModel viewModel = selection.FirstOrDefault(
-                        selected => selected is TransitionViewModel) as TransitionViewModel;
+                    // The transition resolved from the selection gets the condition, whether the
+                    // transition, its condition or its priority is selected.
+                    TransitionViewModel viewModel = transitionVM;
                     if (viewModel != null)
                     {
                         using (transactionManager.BeginAtomicAction())

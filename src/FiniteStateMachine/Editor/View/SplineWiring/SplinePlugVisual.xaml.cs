@@ -43,7 +43,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
         {
             _mouseDown = true;
             // Capture keeps move and up events coming to this visual once the pointer leaves the
-            // ellipse. It is released only in CompleteTransaction.
+            // ellipse. It is released in CompleteTransaction, or on release when no drag started.
             CaptureMouse();
         }
 
@@ -85,6 +85,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
 
         private void HandleMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
+            _mouseDown = false;
             UIPosition position = new UIPosition(this, e);
             if (_activeTransaction != null)
             {
@@ -119,6 +120,11 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
                 // Clearing this lets the next drag open a new transaction.
                 _activeTransaction = null;
             }
+            else
+            {
+                // A click without a drag opened no transaction, so CompleteTransaction never runs.
+                ReleaseMouseCapture();
+            }
         }
 
         /// <summary>
@@ -148,8 +154,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
         /// <param name="cancel">Whether to cancel the interactive transaction</param>
         public void CompleteTransaction(bool cancel)
         {
-            // Capture is released for both cancel and commit.
+            // Capture is released for both cancel and commit, and the drag is over.
             ReleaseMouseCapture();
+            _activeTransaction = null;
         }
 
         /// <summary>

@@ -312,7 +312,8 @@ namespace NationalInstruments.FunctionalSafetyPlugin.Moc.ViewModel
                     // in step.
                     if (CompoundState.SignalsCollapsed)
                     {
-                        _defaultSignalsAdorner.ToolTip = _defaultSignalsEditor.Text;
+                        // The editor may already show "...", so the tooltip takes the model's values.
+                        _defaultSignalsAdorner.ToolTip = CompoundState.SignalValues;
                         _defaultSignalsEditor.Document.IsReadOnly = true;
                         _defaultSignalsEditor.IsEnabled = false;
                     }
@@ -380,19 +381,26 @@ namespace NationalInstruments.FunctionalSafetyPlugin.Moc.ViewModel
             }
             else if (propertyName.Equals("SignalValues"))
             {
-                // The signals UI exists only once the view has loaded at least once.
+                // The signals editor exists once the view has loaded at least once; the adorners
+                // only while it is loaded.
                 if(_defaultSignalsEditor != null)
                 {
                     // Empty values hide both the panel and its button, just as on load.
                     if (String.IsNullOrEmpty(CompoundState.SignalValues))
                     {
-                        _defaultSignalsAdorner.Visibility = Visibility.Collapsed;
-                        _buttonAdorner.Visibility = Visibility.Collapsed;
+                        _defaultSignalsAdorner?.Visibility = Visibility.Collapsed;
+                        _buttonAdorner?.Visibility = Visibility.Collapsed;
                     }
                     else
                     {
-                        _defaultSignalsAdorner.Visibility = Visibility.Visible;
-                        _buttonAdorner.Visibility = Visibility.Visible;
+                        _defaultSignalsAdorner?.Visibility = Visibility.Visible;
+                        _buttonAdorner?.Visibility = Visibility.Visible;
+                    }
+
+                    // A collapsed panel shows the values only in its tooltip, so it follows them.
+                    if (CompoundState.SignalsCollapsed)
+                    {
+                        _defaultSignalsAdorner?.ToolTip = CompoundState.SignalValues;
                     }
 
                     // Model changes that bypass the setter, such as undo, reach the bound editor
@@ -409,13 +417,13 @@ namespace NationalInstruments.FunctionalSafetyPlugin.Moc.ViewModel
                     {
                         // The tooltip must be read before UpdateTarget. At this point the editor
                         // still holds the full values; after the refresh it shows "...".
-                        _defaultSignalsAdorner.ToolTip = _defaultSignalsEditor.Text;
+                        _defaultSignalsAdorner?.ToolTip = _defaultSignalsEditor.Text;
                         _defaultSignalsEditor.Document.IsReadOnly = true;
                         _defaultSignalsEditor.IsEnabled = false;
                     }
                     else
                     {
-                        _defaultSignalsAdorner.ToolTip = null;
+                        _defaultSignalsAdorner?.ToolTip = null;
                         _defaultSignalsEditor.IsEnabled = true;
                         _defaultSignalsEditor.Document.IsReadOnly = false;
                     }
