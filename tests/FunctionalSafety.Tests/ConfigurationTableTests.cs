@@ -237,6 +237,8 @@ namespace FunctionalSafety.Tests
             Assert.Equal(DigitalChannel.LoadOptions.VeryLight, di0.Load);
             Assert.True(input.SetValue(ColumnManager.LoadColumn, "Heavy"));
             Assert.Equal("Heavy", input.GetValue(ColumnManager.LoadColumn));
+            Assert.True(input.SetValue(ColumnManager.LoadColumn, DigitalChannel.LoadOptions.Light));
+            Assert.Equal(DigitalChannel.LoadOptions.Light, di0.Load);
             Assert.True(input.SetValue(ColumnManager.ComplementaryColumn, "True"));
             Assert.True(di0.Complementary);
             var numbers = new (DataColumn Column, Func<int> Read)[]
@@ -258,6 +260,8 @@ namespace FunctionalSafety.Tests
             Assert.True(do2.RowContent.SetValue(ColumnManager.DigitalOutputDefaultValueColumn, "Passthrough"));
             Assert.Equal(DigitalOutputChannel.DigitalOutputDefaultValue.Passthrough, do2.DefaultValue);
             Assert.Equal("Passthrough", do2.RowContent.GetValue(ColumnManager.DigitalOutputDefaultValueColumn));
+            Assert.True(do2.RowContent.SetValue(ColumnManager.DigitalOutputDefaultValueColumn, DigitalOutputChannel.DigitalOutputDefaultValue.Flash));
+            Assert.Equal(DigitalOutputChannel.DigitalOutputDefaultValue.Flash, do2.DefaultValue);
             Assert.True(do2.RowContent.SetValue(ColumnManager.ReadbackDelayColumn, 250));
             Assert.Equal(250, do2.ReadbackDelay);
             Assert.True(do2.RowContent.SetValue(ColumnManager.FlashPeriodColumn, 750));
@@ -310,6 +314,8 @@ namespace FunctionalSafety.Tests
             Assert.Equal(ChannelFault.DigitalOvercurrentRecoveryType.AutoRecover, configuration.OverCurrentRecover);
             Assert.Equal(10, configuration.OverCurrentRecoverTime);
             Assert.Equal(10, overcurrent.GetValue(ColumnManager.OvercurrentRecoveryTimeColumn));
+            Assert.True(overcurrent.SetValue(ColumnManager.OvercurrentRecoveryTypeColumn, ChannelFault.DigitalOvercurrentRecoveryType.NoRecover));
+            Assert.Equal(ChannelFault.DigitalOvercurrentRecoveryType.NoRecover, configuration.OverCurrentRecover);
             Assert.True(overcurrent.SetValue(ColumnManager.OvercurrentRecoveryTypeColumn, "Fail Safe"));
             Assert.True(do0.ChannelFaults.Single(f => f.RowContent == overcurrent).FailSafe);
         }
@@ -414,6 +420,8 @@ namespace FunctionalSafety.Tests
             Assert.True(row.SetValue(ColumnManager.VariableDefaultValueColumn, "True"));
             Assert.Equal(VariableChannel.VariableDefaultValue.True, variable.DefaultValue);
             Assert.Equal("True", row.GetValue(ColumnManager.VariableDefaultValueColumn));
+            Assert.True(row.SetValue(ColumnManager.VariableDefaultValueColumn, VariableChannel.VariableDefaultValue.False));
+            Assert.Equal(VariableChannel.VariableDefaultValue.False, variable.DefaultValue);
             Assert.False(row.IsEditable(ColumnManager.RsiNameColumn));
         }
 

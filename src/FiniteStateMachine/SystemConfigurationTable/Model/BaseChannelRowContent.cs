@@ -143,13 +143,13 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
             if (column == ColumnManager.VariableDefaultValueColumn)
             {
                 var newStringValue = newValue as string;
-                // Text matching neither localized string is passed on unchanged to the property.
-                if ((newValue as string).Equals(LocalizedStrings.DefaultValue_False))
+                // A value matching neither localized string is passed on unchanged to the property.
+                if (LocalizedStrings.DefaultValue_False.Equals(newValue as string))
                 {
                     valueToSet = VariableChannel.VariableDefaultValue.False;
                 }
 
-                if (newStringValue.Equals(LocalizedStrings.DefaultValue_True))
+                if (LocalizedStrings.DefaultValue_True.Equals(newStringValue))
                 {
                     valueToSet = VariableChannel.VariableDefaultValue.True;
                 }

@@ -113,17 +113,17 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
 
             if (column == ColumnManager.OvercurrentRecoveryTypeColumn)
             {
-                // Text that matches no recovery option is passed to the base SetValue as a string.
+                // A value that matches no recovery option text is passed to the base SetValue as it is.
                 var target = newValue as string;
-                if (target.Equals(LocalizedStrings.FaultRecoveryConfiguration_FailSafe))
+                if (LocalizedStrings.FaultRecoveryConfiguration_FailSafe.Equals(target))
                 {
                     return base.SetValue(column, ChannelFault.DigitalOvercurrentRecoveryType.FailSafe);
                 }
-                else if (target.Equals(LocalizedStrings.FaultRecoveryConfiguration_AutoRecover))
+                else if (LocalizedStrings.FaultRecoveryConfiguration_AutoRecover.Equals(target))
                 {
                     return base.SetValue(column, ChannelFault.DigitalOvercurrentRecoveryType.AutoRecover);
                 }
-                else if (target.Equals(LocalizedStrings.FaultRecoveryConfiguration_NoRecover))
+                else if (LocalizedStrings.FaultRecoveryConfiguration_NoRecover.Equals(target))
                 {
                     return base.SetValue(column, ChannelFault.DigitalOvercurrentRecoveryType.NoRecover);
                 }

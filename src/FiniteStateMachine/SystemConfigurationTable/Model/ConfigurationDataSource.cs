@@ -238,8 +238,11 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
                     // found through the channel's current fault and warning lists.
                     RemoveWhere(content => ((IOChannel)oldComponent).ChannelFaults.Any(f => f.RowContent.Equals(content)));
                     RemoveWhere(content => ((IOChannel)oldComponent).ChannelWarnings.Any(f => f.RowContent.Equals(content)));
+                    ((IOChannel)oldComponent).ChannelFaults.ForEach((f) => { f.RemoveObserver(this); });
                 }
                 RemoveWhere(content => ((FunctionalSafetyConfigurable)oldComponent).RowContent.Equals(content));
+                // Unsubscribed as ComponentAdded subscribed it, so a removed channel reports nothing.
+                oldComponent.RemoveObserver(this);
             }
             else if (oldComponent is FunctionalSafetyConfigurationModel)
             {

@@ -420,9 +420,8 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         public bool CheckForDuplicateSignalName(string newName)
         {
             // The search walks every descendant, not only direct channels, and uses an ordinal,
-            // case-sensitive comparison. A null name returns true only when some descendant's Name
-            // is null.
-            return this.GetDescendantsBreadthFirst(null).OfType<FunctionalSafetyConfigurable>().Any(c => c.Name == newName);
+            // case-sensitive comparison.
+            return string.IsNullOrEmpty(newName) || this.GetDescendantsBreadthFirst(null).OfType<FunctionalSafetyConfigurable>().Any(c => c.Name == newName);
         }
 
     }

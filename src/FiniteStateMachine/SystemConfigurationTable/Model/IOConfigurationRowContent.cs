@@ -103,43 +103,43 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
             else if (column == ColumnManager.LoadColumn)
             {
                 // A value that matches none of the load strings falls through to the generic
-                // SetValue below with the raw string.
+                // SetValue below as it is.
                 var newLoadValue = newValue as string;
-                if (newLoadValue.Equals(LocalizedStrings.Loading_Heavy))
+                if (LocalizedStrings.Loading_Heavy.Equals(newLoadValue))
                 {
                     return base.SetValue(column, DigitalChannel.LoadOptions.Heavy);
                 }
-                else if (newLoadValue.Equals(LocalizedStrings.Loading_Medium))
+                else if (LocalizedStrings.Loading_Medium.Equals(newLoadValue))
                 {
                     return base.SetValue(column, DigitalChannel.LoadOptions.Medium);
                 }
-                else if (newLoadValue.Equals(LocalizedStrings.Loading_Light))
+                else if (LocalizedStrings.Loading_Light.Equals(newLoadValue))
                 {
                     return base.SetValue(column, DigitalChannel.LoadOptions.Light);
                 }
-                else if (newLoadValue.Equals(LocalizedStrings.Loading_VeryLight))
+                else if (LocalizedStrings.Loading_VeryLight.Equals(newLoadValue))
                 {
                     return base.SetValue(column, DigitalChannel.LoadOptions.VeryLight);
                 }
             }
             else if (column == ColumnManager.DigitalOutputDefaultValueColumn)
             {
-                // As with load, text that matches no default-value string is passed through
+                // As with load, a value that matches no default-value string is passed through
                 // unchanged.
                 var newDefaultValue = newValue as string;
-                if (newDefaultValue.Equals(LocalizedStrings.DefaultValue_False))
+                if (LocalizedStrings.DefaultValue_False.Equals(newDefaultValue))
                 {
                     return base.SetValue(column, DigitalOutputChannel.DigitalOutputDefaultValue.False);
                 }
-                else if (newDefaultValue.Equals(LocalizedStrings.DefaultValue_True))
+                else if (LocalizedStrings.DefaultValue_True.Equals(newDefaultValue))
                 {
                     return base.SetValue(column, DigitalOutputChannel.DigitalOutputDefaultValue.True);
                 }
-                else if (newDefaultValue.Equals(LocalizedStrings.DefaultValue_Passthrough))
+                else if (LocalizedStrings.DefaultValue_Passthrough.Equals(newDefaultValue))
                 {
                     return base.SetValue(column, DigitalOutputChannel.DigitalOutputDefaultValue.Passthrough);
                 }
-                else if (newDefaultValue.Equals(LocalizedStrings.DefaultValue_Flash))
+                else if (LocalizedStrings.DefaultValue_Flash.Equals(newDefaultValue))
                 {
                     return base.SetValue(column, DigitalOutputChannel.DigitalOutputDefaultValue.Flash);
                 }
