@@ -22,7 +22,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
     /// </summary>
     [ExportEnvoyServiceFactory(typeof(IWiringBehavior))]
     [BindsToModelDefinitionType("FiniteStateMachineDefinition", FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
-    public class FiniteStateMachineCompilerServiceFactory : EnvoyServiceFactory
+    public class FiniteStateMachineTransitionBehaviorFactory : EnvoyServiceFactory
     {
         protected override EnvoyService CreateService()
         {
