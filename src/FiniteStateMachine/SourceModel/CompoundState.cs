@@ -499,14 +499,14 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
 
                 if (oldName != newName)
                 {
-                    var forbiddenCharacterBuffer = 0;
+                    var validName = 0;
                     // Spaces are stripped before validation so that names with spaces are not
                     // rejected. The name is accepted only when the buffer reports 1 and the
                     // returned value is 0.
-                    var forbiddenCharacterFound = NativeMethods.IsValidUserNameUTF16(newName.Replace(" ", string.Empty),
-                        ref forbiddenCharacterBuffer);
+                    var returnCode = NativeMethods.IsValidUserNameUTF16(newName.Replace(" ", string.Empty),
+                        ref validName);
 
-                    if (forbiddenCharacterBuffer == 1 && forbiddenCharacterFound == 0)
+                    if (validName == 1 && returnCode == 0)
                     {
                         // A label is created only once the state has an owner, so setting the name
                         // before insertion only updates _name.

@@ -176,8 +176,8 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
                     // Spaces are stripped before native validation, so inner spaces are allowed
                     // while other characters must pass the native user-name rule. Both the result
                     // flag of 1 and a zero return are required.
-                    int whiteSpace = NativeMethods.IsValidUserNameUTF16(newName.Replace(" ", string.Empty), ref result);
-                    if (result == 1 && whiteSpace == 0)
+                    int returnCode = NativeMethods.IsValidUserNameUTF16(newName.Replace(" ", string.Empty), ref result);
+                    if (result == 1 && returnCode == 0)
                     {
                         string oldName = _name;
                         _name = newName;

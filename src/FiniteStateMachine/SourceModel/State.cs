@@ -90,12 +90,12 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
                 var name = value.Trim();
                 if (originalName != name)
                 {
-                    int isKeyword = 0;
+                    int validName = 0;
                     // Spaces are stripped only for validation; the stored name keeps its inner
                     // spaces.
-                    int isUnique = NativeMethods.IsValidUserNameUTF16(name.Replace(" ", string.Empty), ref isKeyword);
+                    int returnCode = NativeMethods.IsValidUserNameUTF16(name.Replace(" ", string.Empty), ref validName);
                     // Ensure the name is a valid UTF-16 LabVIEW name else this property remains unchanged.
-                    if (isKeyword == 1 && isUnique == 0)
+                    if (validName == 1 && returnCode == 0)
                     {
                         _name = name;
                         TransactionRecruiter.EnlistPropertyItem(this, nameof(Name), originalName, _name, (b, _) => _name = b,
