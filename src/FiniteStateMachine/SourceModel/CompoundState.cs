@@ -141,22 +141,22 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
             foreach (var state in _orderedDestinations)
             {
                 var s = state;
-                var t = BorderNodes?.SelectMany(b => b.InputTerminals).FirstOrDefault(borderInput =>
+                var sourceTerminal = BorderNodes?.SelectMany(b => b.InputTerminals).FirstOrDefault(borderInput =>
                 {
                     // This searches for the first transition going to this destination, so if two
                     // transitions share a destination only one terminal is matched for both.
-                    var c = Transitions?.FirstOrDefault(y => y?.DestinationState?.Equals(s) is true);
-                    return c != null && c.InputTerminals.Select(input => input?.ConnectedTerminal).Contains(borderInput);
+                    var transition = Transitions?.FirstOrDefault(y => y?.DestinationState?.Equals(s) is true);
+                    return transition != null && transition.InputTerminals.Select(input => input?.ConnectedTerminal).Contains(borderInput);
                 });
 
                 // A destination whose transition is no longer reachable from a border-node input
                 // produces no record and is dropped from the saved order.
-                if (t != null)
+                if (sourceTerminal != null)
                 {
                     yield return new TransitionPersistenceInformation
                     {
                         Priority = index++,
-                        SourceTerminalName = t.TerminalIdentifier ?? string.Empty
+                        SourceTerminalName = sourceTerminal.TerminalIdentifier ?? string.Empty
                     };
                 }
             }

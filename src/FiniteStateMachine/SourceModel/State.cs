@@ -279,15 +279,15 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
         /// </summary>
         protected override void AddParsedComponent(Element component)
         {
-            var inputTerminal = component as Terminal;
-            if (inputTerminal != null)
+            var parsedTerminal = component as Terminal;
+            if (parsedTerminal != null)
             {
                 // A parsed terminal replaces the default terminal of the same identifier created
                 // in the constructor, so each identifier exists only once.
-                var outputTerminal = Components.OfType<Terminal>().FirstOrDefault(t => t.TerminalIdentifier == inputTerminal.TerminalIdentifier);
-                if (outputTerminal is not null)
+                var existingTerminal = Components.OfType<Terminal>().FirstOrDefault(t => t.TerminalIdentifier == parsedTerminal.TerminalIdentifier);
+                if (existingTerminal is not null)
                 {
-                    RemoveComponent(outputTerminal);
+                    RemoveComponent(existingTerminal);
                 }
             }
 
@@ -316,12 +316,12 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
             var transitionPriority = 1;
             foreach (var destinationState in _orderedDestinations)
             {
-                var inputTerminal = OutputTerminals.FirstOrDefault(output =>
+                var sourceTerminal = OutputTerminals.FirstOrDefault(output =>
                     Transitions?.FirstOrDefault(t => t?.DestinationState?.Equals(destinationState) == true)?
                         .InputTerminals.Select(i => i?.ConnectedTerminal).Contains(output) == true);
-                if (inputTerminal is not null)
+                if (sourceTerminal is not null)
                 {
-                    yield return new TransitionPersistenceInformation { Priority = transitionPriority++, SourceTerminalName = inputTerminal.TerminalIdentifier ?? string.Empty };
+                    yield return new TransitionPersistenceInformation { Priority = transitionPriority++, SourceTerminalName = sourceTerminal.TerminalIdentifier ?? string.Empty };
                 }
             }
 
@@ -467,9 +467,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
             AddTerminal("i6");
 
             // The terminal count is captured once, after all twelve terminals are added.
-            var terminals = Terminals.ToList().Count;
+            var terminalCount = Terminals.ToList().Count;
 
-            for (var i = 0; i < terminals; i++)
+            for (var i = 0; i < terminalCount; i++)
             {
                 var terminal = Terminals.ToList().ElementAt(i);
                 terminal.DataType = Transition.TransitionType;

@@ -38,9 +38,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
         [XmlParserFactoryMethod(ElementName, FunctionalSafetyNamespaceSchema.ParsableNamespaceName)]
         public static TransitionCondition Create(IElementCreateInfo elementCreateInfo)
         {
-            TransitionCondition tnel = new TransitionCondition();
-            tnel.Init(elementCreateInfo);
-            return tnel;
+            TransitionCondition condition = new TransitionCondition();
+            condition.Init(elementCreateInfo);
+            return condition;
         }
 
         /// <inheritdoc />
@@ -68,12 +68,12 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
         /// </summary>
         private static void FixupWireComment(Element element, IElementServices services)
         {
-            var tnel = (TransitionCondition)element;
-            var wire = tnel.AttachedTo as Wire;
+            var condition = (TransitionCondition)element;
+            var wire = condition.AttachedTo as Wire;
             if (wire != null)
             {
                 // A condition attached to something other than a Wire keeps its parsed visibility.
-                tnel.Visible = wire.Visible;
+                condition.Visible = wire.Visible;
             }
         }
     }
