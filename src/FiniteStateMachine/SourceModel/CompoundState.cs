@@ -140,12 +140,11 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
 
             foreach (var state in _orderedDestinations)
             {
-                var s = state;
                 var sourceTerminal = BorderNodes?.SelectMany(b => b.InputTerminals).FirstOrDefault(borderInput =>
                 {
                     // This searches for the first transition going to this destination, so if two
                     // transitions share a destination only one terminal is matched for both.
-                    var transition = Transitions?.FirstOrDefault(y => y?.DestinationState?.Equals(s) is true);
+                    var transition = Transitions?.FirstOrDefault(y => y?.DestinationState?.Equals(state) is true);
                     return transition != null && transition.InputTerminals.Select(input => input?.ConnectedTerminal).Contains(borderInput);
                 });
 
@@ -713,7 +712,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
             var el = target as Element;
             // The merge target is used only to find the root diagram and data-item owner; this
             // state's name is made unique against every state under that root.
-            var root = (target as Element)?.GetSelfAndAncestors().OfType<RootDiagram>().FirstOrDefault();
+            var root = el?.GetSelfAndAncestors().OfType<RootDiagram>().FirstOrDefault();
             var owner = el?.GetDataItemOwner();
 
             if (root != null && owner != null)

@@ -427,8 +427,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
     {
       get
       {
-        var result = Components.OfType<FiniteStateMachineRootDiagram>();
-        return result;
+        return Components.OfType<FiniteStateMachineRootDiagram>();
       }
     }
 
@@ -436,8 +435,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
     {
       get
       {
-        var result = Components.OfType<FiniteStateMachineRootDiagram>().Where(d => d.InUse);
-        return result;
+        return Components.OfType<FiniteStateMachineRootDiagram>().Where(d => d.InUse);
       }
     }
 

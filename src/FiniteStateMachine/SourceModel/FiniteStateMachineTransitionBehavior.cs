@@ -47,8 +47,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
         {
             // Every wire on a state machine diagram is a transition, which is why no other wire
             // type is ever returned.
-            Wire wire = Transition.Create(ElementCreateInfo.ForNew);
-            return wire;
+            return Transition.Create(ElementCreateInfo.ForNew);
         }
 
         /// <summary>
@@ -86,7 +85,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
                         // A missing wire, a wire that already has output terminals, or a wire with
                         // a single terminal counts as feeding the border node. Two unresolved
                         // wires therefore cannot both propagate backward toward each other.
-                        if (wire == null || wire.OutputTerminals.Any() || (wire.Terminals).HasExactly(1))
+                        if (wire == null || wire.OutputTerminals.Any() || wire.Terminals.HasExactly(1))
                         {
                             borderTerminal.Direction = Direction.Input;
                             borderNodeBeingTraversed.GetOppositePrimaryTerminals(borderTerminal).

@@ -369,8 +369,8 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
             Element targetElement = target as Element;
             // The unique name is computed only when the merge target sits under a root diagram and
             // has a data item owner; otherwise the name is kept.
-            RootDiagram rootDiagram = (target as Element)?.GetSelfAndAncestors().OfType<RootDiagram>().FirstOrDefault();
-            IDataItemOwner dataItemOwner = (targetElement as Element)?.GetDataItemOwner();
+            RootDiagram rootDiagram = targetElement?.GetSelfAndAncestors().OfType<RootDiagram>().FirstOrDefault();
+            IDataItemOwner dataItemOwner = targetElement?.GetDataItemOwner();
 
             if (rootDiagram is not null && dataItemOwner is not null)
             {

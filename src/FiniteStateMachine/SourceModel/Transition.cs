@@ -198,7 +198,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
       // segment's inputs are followed further back.
       if (oppositeTerminal != null && oppositeTerminal.Direction == Direction.Output && oppositeTerminal.Connected)
       {
-        Transition connectedTransition = (oppositeTerminal.ConnectedTerminal?.Owner as Transition);
+        Transition connectedTransition = oppositeTerminal.ConnectedTerminal?.Owner as Transition;
         return connectedTransition?.InputTerminals.SelectMany(t => GetSourceStateHelper(t, hash))
           .Where(s => s != null).Distinct();
       }
@@ -267,15 +267,14 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
         parentTunnel?.GetOppositePrimaryTerminals((BorderNodeTerminal)terminal.ConnectedTerminal).FirstOrDefault();
       if (oppositeTerminal != null && oppositeTerminal.Direction == Direction.Output && oppositeTerminal.Connected)
       {
-        Transition connectedTransition = (oppositeTerminal.ConnectedTerminal?.Owner as Transition);
+        Transition connectedTransition = oppositeTerminal.ConnectedTerminal?.Owner as Transition;
         if (connectedTransition != null)
         {
           var list = new List<Transition> {connectedTransition};
           bool nestedHasCycles = false;
           connectedTransition.InputTerminals.ForEach(t =>
           {
-            var collection = GetTransitionTreeHelper(t, hash, ref nestedHasCycles);
-            list.AddRange(collection);
+            list.AddRange(GetTransitionTreeHelper(t, hash, ref nestedHasCycles));
           });
           hasCycles = hasCycles || nestedHasCycles;
           return list;
@@ -428,10 +427,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sou
     /// </summary>
     public override void DeleteWire()
     {
-      IEnumerable<IState> sourceStates = SourceStates;
       // Sources are captured before deletion, because once the wire is gone they can no longer be
       // found from it.
-      List<IState> listOfStates = sourceStates?.ToList();
+      List<IState> listOfStates = SourceStates?.ToList();
 
       Priorities.ToList().ForEach(p => p.Delete());
       base.DeleteWire();

@@ -219,7 +219,7 @@ namespace NationalInstruments.FunctionalSafetyPlugin.Moc.SourceModel
 
             // Only nodes among the changed elements are checked; each joint they affect must lie
             // on the wire's diagram or shaping is refused. No joint changes are ever returned.
-            foreach (var node in changedShapingElements.OfType<Node>().Select(s => s))
+            foreach (var node in changedShapingElements.OfType<Node>())
             {
                 if (node.EffectedJoints.Any(joint => wire.Diagram != joint.DiagramPoint.Diagram))
                 {
