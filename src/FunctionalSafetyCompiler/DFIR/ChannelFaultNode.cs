@@ -4,10 +4,9 @@ using System.Globalization;
 using System.Threading.Tasks;
 using static NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model.Configurations.Faults.ChannelFault;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model.FaultsAndWarnings;
-using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.Dfir;
 using NationalInstruments.Dfir;
 
-namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.DFIR
+namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.Dfir
 {
     /// <summary>
     /// DFIR node carrying one channel's fault or warning settings for the channel visitor.

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.DFIR;
 using NationalInstruments.Dfir;
 namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.Dfir
 {

@@ -1,4 +1,3 @@
-using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.DFIR;
 using NationalInstruments.Core;
 using NationalInstruments.DataTypes;
 using NationalInstruments.Dfir;

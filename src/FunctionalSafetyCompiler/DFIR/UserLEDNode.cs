@@ -1,8 +1,7 @@
-using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.Dfir;
 using NationalInstruments.Dfir;
 using System.Threading.Tasks;
 
-namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.DFIR
+namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.Dfir
 {
     /// <summary>
     /// A <see cref="IOChannelNode"/> to represent a User LED node.

@@ -8,7 +8,6 @@ using NationalInstruments.CompactRio.FunctionalSafety.Common;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model.FaultsAndWarnings;
 using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.Dfir;
-using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.DFIR;
 using NationalInstruments.CompactRio.FunctionalSafety.Resources;
 using NationalInstruments.Dfir;
 

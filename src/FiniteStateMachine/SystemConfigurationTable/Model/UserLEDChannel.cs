@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using NationalInstruments.Compiler;
 using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler;
-using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.DFIR;
+using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.Dfir;
 using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.JSON;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model.Configurations;
 using NationalInstruments.Controls.Tables.Model;

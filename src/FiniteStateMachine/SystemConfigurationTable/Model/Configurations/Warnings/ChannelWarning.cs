@@ -3,7 +3,7 @@ using System.Linq;
 
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SystemConfigurationTable.Model.FaultsAndWarnings;
 using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler;
-using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.DFIR;
+using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.Dfir;
 using NationalInstruments.Controls.Tables.Model;
 using NationalInstruments.Core;
 using NationalInstruments.DynamicProperties;
