@@ -119,13 +119,13 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
 
             // Defers to the enclosing state, ending at the parallel root, whose name is returned.
             // Null and no parent both become an empty string.
-            string temp = parentState != null ? parentState.GetRootDiagram() : null;
-            if (temp == null)
+            string rootDiagramName = parentState != null ? parentState.GetRootDiagram() : null;
+            if (rootDiagramName == null)
             {
-                temp = string.Empty;
+                rootDiagramName = string.Empty;
             }
 
-            return temp;
+            return rootDiagramName;
         }
     }
 
@@ -341,7 +341,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
 
     #endregion
 
-    #region ParallelStateMNode
+    #region ParallelStateMachineNode
 
 
     /// <summary>
