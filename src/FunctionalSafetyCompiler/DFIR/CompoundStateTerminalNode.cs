@@ -88,12 +88,12 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
         /// <summary>
         /// Builds the root path at this level.
         /// </summary>
-        public string GetRootDiagram()
+        public string GetRootDiagramName()
         {
             // Empty when the parent is not a compound state.
             if (ParentNode is CompoundStateNode compoundStateNode)
             {
-                return compoundStateNode.GetRootDiagram();
+                return compoundStateNode.GetRootDiagramName();
             }
 
             return string.Empty;

@@ -17,7 +17,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
         /// Gets the root diagram of the state within the state machine.
         /// </summary>
         /// <returns>Root diagram path for state machine state nodes.</returns>
-        string GetRootDiagram();
+        string GetRootDiagramName();
 
         #endregion
     }

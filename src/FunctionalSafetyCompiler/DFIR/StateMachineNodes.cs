@@ -109,7 +109,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
             return statePath;
         }
 
-        public string GetRootDiagram()
+        public string GetRootDiagramName()
         {
             IStateNode parentState = ParentNode as IStateNode;
             if (parentState == null)
@@ -119,7 +119,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
 
             // Defers to the enclosing state, ending at the parallel root, whose name is returned.
             // Null and no parent both become an empty string.
-            string rootDiagramName = parentState != null ? parentState.GetRootDiagram() : null;
+            string rootDiagramName = parentState != null ? parentState.GetRootDiagramName() : null;
             if (rootDiagramName == null)
             {
                 rootDiagramName = string.Empty;
@@ -310,7 +310,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
             return statePath;
         }
 
-        public string GetRootDiagram()
+        public string GetRootDiagramName()
         {
             IStateNode parentState = ParentNode as IStateNode;
             if (parentState == null)
@@ -320,7 +320,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
 
             // Same lookup as in CompoundStateNode, but a null result from the parent is returned
             // as is here, not turned into an empty string.
-            return parentState != null ? parentState.GetRootDiagram() : string.Empty;
+            return parentState != null ? parentState.GetRootDiagramName() : string.Empty;
         }
 
         public List<string> ActionList { get; }
@@ -401,7 +401,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
             return string.Empty;
         }
 
-        public string GetRootDiagram()
+        public string GetRootDiagramName()
         {
             return Name;
         }

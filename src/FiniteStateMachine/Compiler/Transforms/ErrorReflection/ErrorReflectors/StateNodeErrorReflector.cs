@@ -42,7 +42,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Com
             }
 
             if (stateNode.GetStatePath().Equals(_errorLocation, System.StringComparison.Ordinal) 
-                && stateNode.GetRootDiagram().Equals(_stateMachineName, System.StringComparison.Ordinal))
+                && stateNode.GetRootDiagramName().Equals(_stateMachineName, System.StringComparison.Ordinal))
             {
                 // These attributes are added to the shared message every time a match occurs, so a
                 // second match would add them again.

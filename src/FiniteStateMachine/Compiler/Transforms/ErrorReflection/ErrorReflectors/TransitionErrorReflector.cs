@@ -47,7 +47,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Com
                     .FirstOrDefault()?.ParentNode as ITransitionable);
 
             if (startingTransitionInfo != null &&
-                sourceNode.GetRootDiagram().Equals(_stateMachineName, System.StringComparison.Ordinal) &&
+                sourceNode.GetRootDiagramName().Equals(_stateMachineName, System.StringComparison.Ordinal) &&
                 errorParameterJson.Text.Equals(startingTransitionInfo.Condition, System.StringComparison.Ordinal))
             {
                 wire.SetDfirMessage(_message);
