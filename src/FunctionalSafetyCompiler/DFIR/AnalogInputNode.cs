@@ -30,9 +30,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
         /// </summary>
         public override async Task AcceptVisitorAsync(INodeVisitor visitor)
         {
-            if (visitor is IChannelNodeVisitor column)
+            if (visitor is IChannelNodeVisitor channelNodeVisitor)
             {
-                await column.VisitAnalogInputNodeAsync(this);
+                await channelNodeVisitor.VisitAnalogInputNodeAsync(this);
             }
         }
     }

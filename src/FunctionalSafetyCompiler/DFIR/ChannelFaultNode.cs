@@ -72,12 +72,12 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
         /// </summary>
         public ChannelFaultNode(Node newParentNode, Node nodeToCopy, NodeCopyInfo copyInfo) : base(newParentNode, nodeToCopy, copyInfo)
         {
-            var bChannelFaultNode = nodeToCopy as ChannelFaultNode;
-            Channel = bChannelFaultNode?.Channel ?? string.Empty;
-            FaultOrWarningType = bChannelFaultNode?.FaultOrWarningType ?? FaultOrWarningType.Invalid;
-            Failsafe = bChannelFaultNode?.Failsafe ?? false;
-            RecoverTime = bChannelFaultNode?.RecoverTime;
-            RecoverOption = bChannelFaultNode?.RecoverOption ?? false;
+            var channelFaultNode = nodeToCopy as ChannelFaultNode;
+            Channel = channelFaultNode?.Channel ?? string.Empty;
+            FaultOrWarningType = channelFaultNode?.FaultOrWarningType ?? FaultOrWarningType.Invalid;
+            Failsafe = channelFaultNode?.Failsafe ?? false;
+            RecoverTime = channelFaultNode?.RecoverTime;
+            RecoverOption = channelFaultNode?.RecoverOption ?? false;
         }
 
         protected override Node CopyNodeInto(Node newParentNode, NodeCopyInfo copyInfo)
@@ -100,9 +100,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
         /// </summary>
         public override async Task AcceptVisitorAsync(INodeVisitor visitor)
         {
-            if (visitor is IChannelNodeVisitor column)
+            if (visitor is IChannelNodeVisitor channelNodeVisitor)
             {
-                await column.VisitChannelFaultNodeAsync(this);
+                await channelNodeVisitor.VisitChannelFaultNodeAsync(this);
             }
         }
 

@@ -32,9 +32,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
         /// </summary>
         public override async Task AcceptVisitorAsync(INodeVisitor visitor)
         {
-            if (visitor is IChannelNodeVisitor column)
+            if (visitor is IChannelNodeVisitor channelNodeVisitor)
             {
-                await column.VisitDigitalInputNodeAsync(this);
+                await channelNodeVisitor.VisitDigitalInputNodeAsync(this);
             }
         }
     }
