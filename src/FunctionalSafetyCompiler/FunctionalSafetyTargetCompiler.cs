@@ -138,9 +138,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
                 {
                     return new CompileCacheEntry(CompileState.Succeeded, codeDependencies, signatureDependencies, runnableExistenceDependencies, existenceDependencies, builtPackageToken, targetDfir.GetSemanticRevisionId());
                 }
-                JsonBuilder jsonCompiler = new JsonBuilder(programDesc.ModuleType);
-                await jsonCompiler.SerializeAsync(targetDfir);
-                string jsonData = JsonConvert.SerializeObject(jsonCompiler.JsonObject, Formatting.Indented);
+                JsonBuilder jsonBuilder = new JsonBuilder(programDesc.ModuleType);
+                await jsonBuilder.SerializeAsync(targetDfir);
+                string jsonData = JsonConvert.SerializeObject(jsonBuilder.JsonObject, Formatting.Indented);
                 try
                 {
                     // The native compiler reads this file, so it must be written before

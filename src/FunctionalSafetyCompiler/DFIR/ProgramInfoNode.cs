@@ -43,9 +43,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
         {
             // The cast throws InvalidCastException unless the new parent is a Diagram, even though
             // the parameter type is Node.
-            ProgramInfoNode clone = new ProgramInfoNode((Diagram)newParentNode, this, copyInfo);
-
-            return clone;
+            return new ProgramInfoNode((Diagram)newParentNode, this, copyInfo);
         }
 
         /// <summary>

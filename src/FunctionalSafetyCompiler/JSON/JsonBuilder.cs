@@ -183,10 +183,10 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
 			// in _unhandledFaults, and AddFaultsToChannel picks it up when a channel with the same
 			// alias is visited. Lookup is by alias only, and the first match wins in the order
 			// analog inputs, digital inputs, digital outputs.
-			IOChannelJson chennelToAttach = JsonObject.Channels.FirstOrDefault(c => c.AliasName == node.Channel);
-			if (chennelToAttach != null)
+			IOChannelJson channelToAttach = JsonObject.Channels.FirstOrDefault(c => c.AliasName == node.Channel);
+			if (channelToAttach != null)
 			{
-				AddFaultsToChannel(chennelToAttach, node);
+				AddFaultsToChannel(channelToAttach, node);
 			}
 			else
 			{
@@ -362,8 +362,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
 		private int ConvertMilliDoubleStringToNanoInt(string milliString)
 		{
 			var valueInMilliUnits = Double.Parse(milliString, CultureInfo.CurrentCulture);
-			int primativeValue = (int)(valueInMilliUnits * 1000000);
-			return primativeValue;
+			return (int)(valueInMilliUnits * 1000000);
 		}
 	}
 
@@ -500,8 +499,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
 		public ProgramInfoJson()
 		{
 			BuildNumber = 0;
-			var programGuid = Guid.Empty;
-			ProgramGuid = programGuid.ToString("B", CultureInfo.InvariantCulture);
+			ProgramGuid = Guid.Empty.ToString("B", CultureInfo.InvariantCulture);
 			LedFlashPeriod = "500ms";
 			AutoStart = true.ToString(CultureInfo.InvariantCulture);
 			AutoShutdown = false.ToString(CultureInfo.InvariantCulture);
