@@ -359,9 +359,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Mod
                     // connect to; this projects them onto their states, dropping sources that are
                     // not state terminals, so a state reached twice through the same transition is
                     // reported once as a duplicate source.
-                    var nonFirstSources = sourceTerminals.Select(s => (s?.ConnectedTerminal.ParentNode as ITransitionable)?.AssociatedState).Where(s => s != null);
+                    var sourceStates = sourceTerminals.Select(s => (s?.ConnectedTerminal.ParentNode as ITransitionable)?.AssociatedState).Where(s => s != null);
                     var alreadySeen = new HashSet<IStateNode>();
-                    foreach (var source in nonFirstSources)
+                    foreach (var source in sourceStates)
                     {
                         if (!alreadySeen.Add(source))
                         {
@@ -390,12 +390,12 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Mod
                     if (transition.FinalSegment()?.OutputTerminals.Any(t =>
                     {
                         var tunnel = t.ConnectedTerminal as Src.BorderNodeTerminal;
-                        var vi = tunnel?.Owner as StateMachineTunnel;
-                        if (tunnel == null || vi == null)
+                        var stateMachineTunnel = tunnel?.Owner as StateMachineTunnel;
+                        if (tunnel == null || stateMachineTunnel == null)
                         {
                             return false;
                         }
-                        return tunnel == vi.InnerTerminal && (!vi.PrimaryOuterTerminal.Connected || vi.PrimaryOuterTerminal.Direction == Src.Direction.Input);
+                        return tunnel == stateMachineTunnel.InnerTerminal && (!stateMachineTunnel.PrimaryOuterTerminal.Connected || stateMachineTunnel.PrimaryOuterTerminal.Direction == Src.Direction.Input);
                     }) == true)
                     {
                         transitionDfirWire.SetDfirMessage(NodeUserMessages.InsideTunnelError);
@@ -475,7 +475,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Mod
                     }
                     else
                     {
-                        var list = (task.Result)?.ToList();
+                        var list = task.Result?.ToList();
                         if (list != null && list.Any())
                         {
                             // The first transitionable node among the sinks is taken as the
