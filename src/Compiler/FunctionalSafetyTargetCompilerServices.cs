@@ -13,7 +13,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.Compiler
     [ExportEnvoyServiceFactory(typeof(NationalInstruments.Compiler.ITargetCompilerServices))]
     [BindsToKeyword("FunctionalSafetyModuleTarget")]
     [TargetModel("FunctionalSafetyModuleTarget", typeof(FunctionalSafetyTargetDefinition), typeof(ITargetCompilerServices))]
-    public class FiniteStateMachineCompilerServiceFactory : EnvoyServiceFactory
+    public class FunctionalSafetyTargetCompilerServicesFactory : EnvoyServiceFactory
     {
         /// <inheritdoc />
         protected override EnvoyService CreateService()
