@@ -1,4 +1,3 @@
-using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.DFIR;
 using NationalInstruments.Core;
 using NationalInstruments.DataTypes;
 using NationalInstruments.Dfir;
@@ -110,7 +109,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
             return statePath;
         }
 
-        public string GetRootDiagram()
+        public string GetRootDiagramName()
         {
             IStateNode parentState = ParentNode as IStateNode;
             if (parentState == null)
@@ -120,13 +119,13 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
 
             // Defers to the enclosing state, ending at the parallel root, whose name is returned.
             // Null and no parent both become an empty string.
-            string temp = parentState != null ? parentState.GetRootDiagram() : null;
-            if (temp == null)
+            string rootDiagramName = parentState != null ? parentState.GetRootDiagramName() : null;
+            if (rootDiagramName == null)
             {
-                temp = string.Empty;
+                rootDiagramName = string.Empty;
             }
 
-            return temp;
+            return rootDiagramName;
         }
     }
 
@@ -311,7 +310,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
             return statePath;
         }
 
-        public string GetRootDiagram()
+        public string GetRootDiagramName()
         {
             IStateNode parentState = ParentNode as IStateNode;
             if (parentState == null)
@@ -321,7 +320,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
 
             // Same lookup as in CompoundStateNode, but a null result from the parent is returned
             // as is here, not turned into an empty string.
-            return parentState != null ? parentState.GetRootDiagram() : string.Empty;
+            return parentState != null ? parentState.GetRootDiagramName() : string.Empty;
         }
 
         public List<string> ActionList { get; }
@@ -342,7 +341,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
 
     #endregion
 
-    #region ParallelStateMNode
+    #region ParallelStateMachineNode
 
 
     /// <summary>
@@ -402,7 +401,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
             return string.Empty;
         }
 
-        public string GetRootDiagram()
+        public string GetRootDiagramName()
         {
             return Name;
         }

@@ -1,8 +1,7 @@
-using NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.Dfir;
 using NationalInstruments.Dfir;
 using System.Threading.Tasks;
 
-namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.DFIR
+namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompiler.Dfir
 {
     /// <summary>
     /// A <see cref="IOChannelNode"/> to represent a User LED node.
@@ -32,9 +31,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
         /// </summary>
         public override async Task AcceptVisitorAsync(INodeVisitor visitor)
         {
-            if (visitor is IChannelNodeVisitor column)
+            if (visitor is IChannelNodeVisitor channelNodeVisitor)
             {
-                await column.VisitUserLEDNodeAsync(this);
+                await channelNodeVisitor.VisitUserLEDNodeAsync(this);
             }
         }
     }
