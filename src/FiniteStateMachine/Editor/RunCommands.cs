@@ -93,9 +93,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
    // The skip symbol is set false and the run symbol true so the build spec both runs the semantic
    // compiler and emits the compiler JSON; the compile result below depends on those errors being
    // produced.
-   Symbol runSemanticAnalysisSymbol = new Symbol("RunSmeeCompiler", true.ToString(CultureInfo.InvariantCulture));
+   Symbol runSmeeCompilerSymbol = new Symbol("RunSmeeCompiler", true.ToString(CultureInfo.InvariantCulture));
    Symbol generateCompilerJsonSymbol = new Symbol("GenerateCompilerJson", true.ToString(CultureInfo.InvariantCulture));
-   SymbolTable configSymbols = new SymbolTable(new List<Symbol> { skipSemanticAnalysisSymbol, runSemanticAnalysisSymbol, generateCompilerJsonSymbol });
+   SymbolTable configSymbols = new SymbolTable(new List<Symbol> { skipSemanticAnalysisSymbol, runSmeeCompilerSymbol, generateCompilerJsonSymbol });
    var buildSpec = targetCompiler.CreateDefaultBuildSpec(definition.ReferencingEnvoy.CreateExtendedQualifiedName(), configSymbols);
 
    SpecAndQName buildSpecAndQName = new SpecAndQName(buildSpec, compilerService.AssociatedEnvoy.CreateExtendedQualifiedName());

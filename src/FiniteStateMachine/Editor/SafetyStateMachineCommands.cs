@@ -313,8 +313,8 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
             // The name belongs to the root diagram shown in the current editor, not to the
             // document. With no such diagram, for example when another part of the document is
             // being edited, the box is hidden.
-            FiniteStateMachineRootDiagram stateMachinRootDiagram = configDocument.GetStateMachineRootDiagram(documentEditSite.EditControl.EditorInfo);
-            if (stateMachinRootDiagram == null)
+            FiniteStateMachineRootDiagram stateMachineRootDiagram = configDocument.GetStateMachineRootDiagram(documentEditSite.EditControl.EditorInfo);
+            if (stateMachineRootDiagram == null)
             {
                 parameter.Visible = false;
                 return false;
@@ -323,7 +323,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
             parameter.Visible = true;
             // The text box is refilled from the model on every query, so it always reflects the
             // current name, including after an undo.
-            textCommandParameter.Text = stateMachinRootDiagram.Name;
+            textCommandParameter.Text = stateMachineRootDiagram.Name;
 
             return true;
         }
@@ -663,10 +663,10 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
             using (IActiveTransaction transaction = configDocument.Definition.TransactionManager.BeginTransaction("Update Auto Start", TransactionPurpose.Semantic))
             {
                 FiniteStateMachineDefinition stateMachineDefinition = configDocument.FiniteStateMachineDefinition;
-                var chekableParameter = checkableCommandParameter.IsChecked;
+                var checkedState = checkableCommandParameter.IsChecked;
                 // An indeterminate (null) check state is stored as false, so AutoStart is always a
                 // plain true or false.
-                bool isChecked = chekableParameter.HasValue ? chekableParameter.GetValueOrDefault() : false;
+                bool isChecked = checkedState.HasValue ? checkedState.GetValueOrDefault() : false;
                 stateMachineDefinition.AutoStart = isChecked;
 
                 transaction?.Commit();
