@@ -37,11 +37,11 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
                     // Validation sees the text with all spaces removed, but inner spaces are kept
                     // in the stored text: "Run Mode" is checked as "RunMode" and stored as "Run
                     // Mode".
-                    int isdnReturnCode = NativeMethods.IsValidUserNameUTF16(strippedText.Replace(" ", string.Empty), ref isUserName);
+                    int returnCode = NativeMethods.IsValidUserNameUTF16(strippedText.Replace(" ", string.Empty), ref isUserName);
                     // The text is accepted only when the flag is 1 and the return code is 0.
                     // Otherwise it is dropped silently, with no transaction and the model left
                     // unchanged.
-                    if (isUserName == 1 && isdnReturnCode == 0)
+                    if (isUserName == 1 && returnCode == 0)
                     {
                         // Uses the compound state's transaction manager, so the label must be
                         // attached to a CompoundState; any other owner throws here.

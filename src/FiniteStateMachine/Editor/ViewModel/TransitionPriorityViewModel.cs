@@ -22,9 +22,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
         /// <summary>
         /// Initializes a new instance of the <see cref="TransitionPriorityViewModel"/> class.
         /// </summary>
-        /// <param name="condition">The TransitionPriorityModel.</param>
-        public TransitionPriorityViewModel(TransitionPriority condition)
-            : base(condition)
+        /// <param name="priority">The TransitionPriorityModel.</param>
+        public TransitionPriorityViewModel(TransitionPriority priority)
+            : base(priority)
         {
         }
 
@@ -52,8 +52,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
                 // so the priority can be shown but never edited here.
                 if (_transitionTextControl == null)
                 {
-                    var textBlock = new WireCommentControl();
-                    _transitionTextControl = textBlock;
+                    _transitionTextControl = new WireCommentControl();
                     // Binds to this view model's Priority property; ModelPropertyChanged raises
                     // the matching notification when the model priority changes.
                     var binding = new Binding(nameof(TransitionPriority.Priority)) { Mode = BindingMode.OneWay };

@@ -179,7 +179,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
             // A terminal needs no arrow when its wireable terminal is inout or is the end of the
             // wire being previewed by the wiring tool; a null wireable terminal counts as not
             // inout.
-            var valuesToCheck = terminal.ConnectedWireableTerminal?.Direction != Direction.InOut
+            var keepBaseGlyph = terminal.ConnectedWireableTerminal?.Direction != Direction.InOut
                                 && WiringToolViewModel.PreviewWiringEnd != terminal.ConnectedTerminal;
 
             Tunnel connectedTunnel = terminal.ConnectedWireableTerminal?.Owner as Tunnel;
@@ -187,7 +187,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
             {
                 // Connections to the inner side of a tunnel are never treated as the target end,
                 // so they keep the base glyph.
-                valuesToCheck |= connectedTunnel.InnerTerminals.Contains(terminal.ConnectedWireableTerminal);
+                keepBaseGlyph |= connectedTunnel.InnerTerminals.Contains(terminal.ConnectedWireableTerminal);
 
                 // First throws if the tunnel has no primary inner terminal, so every tunnel
                 // reached here must own at least one.
@@ -195,13 +195,13 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
 
                 // A tunnel whose inner input is wired, and not being previewed, already gets its
                 // glyph from the base class.
-                valuesToCheck |= innerTerminal.Connected
+                keepBaseGlyph |= innerTerminal.Connected
                               && innerTerminal.Direction == Direction.Input
                               && WiringToolViewModel.PreviewWiringEnd != innerTerminal;
             }
 
             // Only a plain target end gets an arrow head pointing into the state it reaches.
-            if (!valuesToCheck)
+            if (!keepBaseGlyph)
             {
                 ManhattanWireJoint manhattanWireJoint = terminal.Joint as ManhattanWireJoint;
                 if (manhattanWireJoint != null)
@@ -514,13 +514,12 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
                         : new SMPoint(manhattanWireSegment.Left, (manhattanWireSegment.Top + manhattanWireSegment.Bottom) / 2.0f);
                     // The transition resolved from the selection gets the condition, whether the
                     // transition, its condition or its priority is selected.
-                    TransitionViewModel viewModel = transitionVM;
-                    if (viewModel != null)
+                    if (transitionVM != null)
                     {
                         using (transactionManager.BeginAtomicAction())
                         using (IActiveTransaction transaction = transactionManager.BeginTransaction("Update the WireComment", TransactionPurpose.User))
                         {
-                            viewModel.Transition.CreateComment<TransitionCondition>(manhattanWireSegment, commentLocation).Text = newCommentText;
+                            transitionVM.Transition.CreateComment<TransitionCondition>(manhattanWireSegment, commentLocation).Text = newCommentText;
                             transaction.Commit();
                         }
                     }
