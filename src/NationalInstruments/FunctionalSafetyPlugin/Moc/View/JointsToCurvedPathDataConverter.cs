@@ -26,41 +26,39 @@ namespace NationalInstruments.FunctionalSafetyPlugin.Moc.View
         /// <returns>A PathGeometry object representing the conversion</returns>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var isHorizontal = false;
-            // Any parameter that is not a string, or any other text, leaves isHorizontal false and
-            // the offset at zero.
+            var relativeToTopLeft = false;
+            // Any parameter that is not a string, or any other text, leaves relativeToTopLeft false
+            // and the offset at zero.
             string param = parameter as string;
             if (!string.IsNullOrEmpty(param))
             {
                 if (param == "True" || param == "true")
                 {
-                    isHorizontal = true;
+                    relativeToTopLeft = true;
                 }
             }
-            var leftMost = new Point(0, 0);
+            var topLeft = new Point(0, 0);
             var joints = value as IEnumerable<WireJoint>;
             // Finds the smallest X and Y across all joints. For joints at (40,10) and (25,30) the
             // offset is (25,10).
-            if (isHorizontal && joints != null)
+            if (relativeToTopLeft && joints != null)
             {
-                var idealLeft = double.PositiveInfinity;
-                var idealTop = double.PositiveInfinity;
+                var minLeft = double.PositiveInfinity;
+                var minTop = double.PositiveInfinity;
                 foreach (var j in joints)
                 {
-                    var left = idealLeft;
-                    idealLeft = Math.Min(left, j.Point.X);
-                    var top = idealTop;
-                    idealTop = Math.Min(top, j.Point.Y);
+                    minLeft = Math.Min(minLeft, j.Point.X);
+                    minTop = Math.Min(minTop, j.Point.Y);
                 }
                 // With an empty joint list both minima stay infinite and the offset remains (0,0).
-                if (idealLeft != double.PositiveInfinity)
+                if (minLeft != double.PositiveInfinity)
                 {
-                    leftMost.X = idealLeft;
+                    topLeft.X = minLeft;
                 }
 
-                if (idealTop != double.PositiveInfinity)
+                if (minTop != double.PositiveInfinity)
                 {
-                    leftMost.Y = idealTop;
+                    topLeft.Y = minTop;
                 }
             }
             // This check runs after the offset loop, which already skips a null value.
@@ -68,34 +66,34 @@ namespace NationalInstruments.FunctionalSafetyPlugin.Moc.View
             {
                 return DependencyProperty.UnsetValue;
             }
-            var pcc = new PathFigureCollection();
+            var figures = new PathFigureCollection();
             // A value that is not an IEnumerable of WireJoint leaves joints null, so this
             // dereference then throws.
-            var parentJoint = joints.FirstOrDefault();
-            if (parentJoint is null)
+            var firstJoint = joints.FirstOrDefault();
+            if (firstJoint is null)
             {
                 return DependencyProperty.UnsetValue;
             }
             // Walking from the first joint orders the joints along the wire, and IsStartPoint
             // depends on that order.
-            var sortedJoints = parentJoint.Wire.WalkJoints(parentJoint);
+            var sortedJoints = firstJoint.Wire.WalkJoints(firstJoint);
             var startPoint = new Point();
             var jointCount = sortedJoints.Count();
-            var notNullStartPoint = false;
+            var startPointFound = false;
             foreach (var i in sortedJoints)
             {
 
                 if (IsStartPoint(i, jointCount))
                 {
-                    startPoint.X = i.Current.X - leftMost.X;
-                    startPoint.Y = i.Current.Y - leftMost.Y;
-                    notNullStartPoint = true;
+                    startPoint.X = i.Current.X - topLeft.X;
+                    startPoint.Y = i.Current.Y - topLeft.Y;
+                    startPointFound = true;
 
                     break;
                 }
             }
             // Returns null rather than UnsetValue when no joint qualifies as the start.
-            if (!notNullStartPoint)
+            if (!startPointFound)
             {
                 return null;
             }
@@ -110,28 +108,28 @@ namespace NationalInstruments.FunctionalSafetyPlugin.Moc.View
                         // The larger of the horizontal and vertical gaps sets how far the control
                         // point sits above the end. For a start at (0,0) and a joint at (30,50),
                         // the distance is 50.
-                        double distance = Math.Max(Math.Abs(startPoint.X + leftMost.X - j.Current.X), Math.Abs(startPoint.Y + leftMost.Y - j.Current.Y));
+                        double distance = Math.Max(Math.Abs(startPoint.X + topLeft.X - j.Current.X), Math.Abs(startPoint.Y + topLeft.Y - j.Current.Y));
                         // The curve leaves the start point and comes down into the joint from
                         // above.
-                        var myBezierpath = new BezierSegment
+                        var bezierSegment = new BezierSegment
                         {
                             Point1 = startPoint,
-                            Point2 = new Point(j.Current.X - leftMost.X, j.Current.Y - leftMost.Y - distance),
-                            Point3 = new Point(j.Current.X - leftMost.X, j.Current.Y - leftMost.Y),
+                            Point2 = new Point(j.Current.X - topLeft.X, j.Current.Y - topLeft.Y - distance),
+                            Point3 = new Point(j.Current.X - topLeft.X, j.Current.Y - topLeft.Y),
                         };
 
                         // Each non-start joint becomes its own figure that shares the start point,
                         // which fans the branches out from one spot.
-                        pcc.Add(new PathFigure
+                        figures.Add(new PathFigure
                         {
                             StartPoint = startPoint,
                             Segments = new PathSegmentCollection
                             {
-                                myBezierpath
+                                bezierSegment
                             }
                         });
                         // This extra figure has no segments, so it draws nothing.
-                        pcc.Add(new PathFigure
+                        figures.Add(new PathFigure
                         {
                             StartPoint = startPoint,
                         });
@@ -141,7 +139,7 @@ namespace NationalInstruments.FunctionalSafetyPlugin.Moc.View
             }
             return new PathGeometry
             {
-                Figures = pcc,
+                Figures = figures,
             };
         }
 
