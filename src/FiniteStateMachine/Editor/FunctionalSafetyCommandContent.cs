@@ -45,8 +45,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
             {
                 // If we found multiple help targets that have the same documentation note, then we don't really need
                 // to update it in command content multiple times.
-                IHelpContent firstHelpTarget = helpTarget as IHelpContent;
-                AddFunctionalSafetyHelpGroup(context, firstHelpTarget);
+                AddFunctionalSafetyHelpGroup(context, helpTarget);
             }
         }
 

@@ -30,7 +30,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
             // must be a TransitionViewModel there, or the call throws NullReferenceException.
             if (Wire.Diagram is RootDiagram)
             {
-                ((ViewModel as TransitionViewModel)).NotifyPropertyChangedForCompositeWires("IsBroken");
+                (ViewModel as TransitionViewModel).NotifyPropertyChangedForCompositeWires("IsBroken");
             }
         }
 
@@ -39,7 +39,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
             base.InvalidateWire();
             if (Wire.Diagram is RootDiagram)
             {
-                ((ViewModel as TransitionViewModel)).NotifyPropertyChangedForCompositeWires("Selection");
+                (ViewModel as TransitionViewModel).NotifyPropertyChangedForCompositeWires("Selection");
             }
         }
         /// <summary>

@@ -56,11 +56,11 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
                 // then moves to the adorner tooltip.
                 if (FiniteStateMachineRootStateMachine.SignalsCollapsed)
                 {
-                    return ("...");
+                    return "...";
                 }
                 else
                 {
-                    return (FiniteStateMachineRootStateMachine.SignalValues);
+                    return FiniteStateMachineRootStateMachine.SignalValues;
                 }
             }
         }

@@ -96,12 +96,11 @@ namespace NationalInstruments.FunctionalSafetyPlugin.Moc.View
                             var viewModel = bindingExpression.ResolvedSource as TransitionConditionViewModel;
                             // If the transition itself owns the interactive transaction, the
                             // commit runs as non-interactive. Otherwise it is a UI commit.
-                            TransactionPurpose currentTransactionPurpose = ReferenceEquals(viewModel.TransactionManager.InteractiveTransactionOwner, (viewModel.TransitionViewModel)) ? TransactionPurpose.NonInteractive : TransactionPurpose.UiCommit;
-                            var model = bindingExpression.ResolvedSource as TransitionConditionViewModel;
+                            TransactionPurpose currentTransactionPurpose = ReferenceEquals(viewModel.TransactionManager.InteractiveTransactionOwner, viewModel.TransitionViewModel) ? TransactionPurpose.NonInteractive : TransactionPurpose.UiCommit;
 
                             // The source is updated only for writable elements, so read-only
                             // elements keep their model text.
-                            if (model?.Element.State == ElementState.Writable)
+                            if (viewModel?.Element.State == ElementState.Writable)
                             {
                                 using (IActiveTransaction transaction = viewModel.TransactionManager.BeginTransaction("Committing transition condition text", currentTransactionPurpose))
                                 {

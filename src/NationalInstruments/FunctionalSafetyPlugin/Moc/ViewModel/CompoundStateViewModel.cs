@@ -190,7 +190,7 @@ namespace NationalInstruments.FunctionalSafetyPlugin.Moc.ViewModel
             {
                 // State commands are offered only when no state inside this state's nested diagram
                 // is also selected.
-                if (!NestedDiagram.ChildViewModels.OfType<IStateViewModel>().Any(e => args.Selection.Contains((IViewModel)e)))
+                if (!NestedDiagram.ChildViewModels.OfType<IStateViewModel>().Any(e => args.Selection.Contains(e)))
                 {
                     // Add commands for manipulating this single selected state
                     if (!CompoundState.IsInitial)
