@@ -60,7 +60,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
                     AutoCompletePopup.IsOpen = false;
                     var listBox = sender as ListBox;
                     if (listBox == null) return;
-                    // Assumes an item is selected; ShowMethodsPopup selects index 0 when the popup
+                    // Assumes an item is selected; ShowSuggestionsPopup selects index 0 when the popup
                     // opens, so Return normally has one.
                     var insertText = listBox.SelectedItem.ToString();
                     var currentIndex = TextBox.CaretIndex;
@@ -103,7 +103,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
             if (AutoCompleteListBox.Visibility == Visibility.Hidden)
             {
                 if (PopulateListBox())
-                    ShowMethodsPopup(textBox.GetRectFromCharacterIndex(textBox.CaretIndex, true));
+                    ShowSuggestionsPopup(textBox.GetRectFromCharacterIndex(textBox.CaretIndex, true));
             }
             else
             {
@@ -121,7 +121,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
             return true;
         }
 
-        private void ShowMethodsPopup(Rect placementRect)
+        private void ShowSuggestionsPopup(Rect placementRect)
         {
             AutoCompletePopup.PlacementTarget = TextBox;
             AutoCompletePopup.PlacementRectangle = placementRect;

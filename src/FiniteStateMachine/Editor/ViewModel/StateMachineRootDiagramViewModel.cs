@@ -145,22 +145,22 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
             base.OnViewUnloaded();
             if (_rootDiagramControl != null)
             {
-                AdornerLayer adornerLayerMap = AdornerLayer.GetAdornerLayer(_rootDiagramControl);
-                if (adornerLayerMap != null)
+                AdornerLayer adornerLayer = AdornerLayer.GetAdornerLayer(_rootDiagramControl);
+                if (adornerLayer != null)
                 {
                     // Each adorner is removed only if it is present on the control, so an unload
                     // after a partial load does not try to remove what was never added.
-                    Adorner[] adorners = adornerLayerMap.GetAdorners(_rootDiagramControl);
+                    Adorner[] adorners = adornerLayer.GetAdorners(_rootDiagramControl);
                     if (adorners != null)
                     {
                         if (adorners.Contains(_buttonAdorner))
                         {
-                            adornerLayerMap.Remove(_buttonAdorner);
+                            adornerLayer.Remove(_buttonAdorner);
                         }
 
                         if (adorners.Contains(_defaultSignalsAdorner))
                         {
-                            adornerLayerMap.Remove(_defaultSignalsAdorner);
+                            adornerLayer.Remove(_defaultSignalsAdorner);
                         }
                     }
                 }
