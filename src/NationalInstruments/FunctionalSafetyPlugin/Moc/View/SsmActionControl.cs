@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace NationalInstruments.FunctionalSafetyPlugin.Moc.View
 {
     /// <summary>
-    /// The type is empty and is not used by the code shown.
+    /// The type is empty and is not used.
     /// </summary>
     internal class SsmActionControl { }
 }
