@@ -311,7 +311,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
             // first diagram.
             var currentIndex = activeInfos.FindIndex(e => e.Equals(editControlInfo));
             // Wraps forward; with 3 diagrams, index 2 becomes (2 + 1) % 3 = 0.
-            currentIndex = ((currentIndex + 1) % activeInfos.Count);
+            currentIndex = (currentIndex + 1) % activeInfos.Count;
             SwitchToDiagram(activeInfos.ElementAt(currentIndex), site);
         }
 
@@ -330,7 +330,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
             var currentIndex = activeInfos.FindIndex(e => e.Equals(editControlInfo));
             // Count is added before subtracting so the value stays non-negative; with 3 diagrams,
             // index 0 becomes (3 + 0 - 1) % 3 = 2.
-            currentIndex = ((activeInfos.Count + currentIndex - 1) % activeInfos.Count);
+            currentIndex = (activeInfos.Count + currentIndex - 1) % activeInfos.Count;
             SwitchToDiagram(activeInfos.ElementAt(currentIndex), site);
         }
 

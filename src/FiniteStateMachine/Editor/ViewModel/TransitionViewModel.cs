@@ -410,7 +410,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
             Transition trans = selection.OfType<TransitionViewModel>().FirstOrDefault()?.Model as Transition;
 
             // A condition is created only where the transition supports one and has none yet.
-            return (trans != null && trans.Comment == null && trans.SupportsCondition);
+            return trans != null && trans.Comment == null && trans.SupportsCondition;
         }
 
         /// <summary>

@@ -115,7 +115,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
                     using (TransactionManager.BeginAtomicAction())
                     using (var transaction = TransactionManager.BeginTransaction("Moving transition condition to the correct transition", TransactionPurpose.Geometric))
                     {
-                        if ((sourceComment.AttachedTo as Wire) is Wire attachedWire)
+                        if (sourceComment.AttachedTo is Wire attachedWire)
                         {
                             // The old wire's Comment is cleared first, so no wire still refers to
                             // the condition after it is reattached.
