@@ -144,7 +144,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
             {
                 var newStringValue = newValue as string;
                 // A value matching neither localized string is passed on unchanged to the property.
-                if (LocalizedStrings.DefaultValue_False.Equals(newValue as string))
+                if (LocalizedStrings.DefaultValue_False.Equals(newStringValue))
                 {
                     valueToSet = VariableChannel.VariableDefaultValue.False;
                 }

@@ -171,7 +171,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
 			// Each required property becomes a name/string pair via ToString, so a true
 			// Complementary is written as "True" in the JSON.
 			var valuesToSave = ActiveConfiguration.RequiredParameters(this).Select
-				(symbol => new Tuple<string, string>(symbol.Name, ((object)this.GetPropertyValue(symbol)).ToString()));
+				(symbol => new Tuple<string, string>(symbol.Name, this.GetPropertyValue(symbol).ToString()));
 			Dictionary<string, string> dictionary = new Dictionary<string, string>();
 
 			foreach (var value in valuesToSave)

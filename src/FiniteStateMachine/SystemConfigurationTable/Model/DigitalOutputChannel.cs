@@ -246,7 +246,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
 			// Only the parameters the active configuration asks for are written, each as its
 			// ToString text; an enum such as DefaultValue is written by name, for example "Flash".
 			var valuesToSave = ActiveConfiguration.RequiredParameters(this).Select
-				(symbol => new Tuple<string, string>(symbol.Name, ((object)this.GetPropertyValue(symbol)).ToString()));
+				(symbol => new Tuple<string, string>(symbol.Name, this.GetPropertyValue(symbol).ToString()));
 			Dictionary<string, string> dictionary = new Dictionary<string, string>();
 
 			foreach (var value in valuesToSave)

@@ -32,7 +32,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
                 // Configurations are listed by ascending Weight and are matched back in SetValue
                 // by their ToString text. That text therefore has to be unique among the possible
                 // configurations.
-                return ((T)ChannelModel).PossibleConfigurations.OrderBy(c => c.Weight).Select(configuration => configuration.ToString());
+                return ChannelModel.PossibleConfigurations.OrderBy(c => c.Weight).Select(configuration => configuration.ToString());
             }
             else if (column == ColumnManager.TrueValueColumn)
             {
@@ -90,8 +90,8 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
             {
                 // First throws if no configuration's text matches newValue. The value must be one
                 // of the strings from AvailableValues.
-                var target = ((T)ChannelModel).PossibleConfigurations.First(config => config.ToString().Equals((string)newValue));
-                ((T)ChannelModel).SetConfiguration(target);
+                var target = ChannelModel.PossibleConfigurations.First(config => config.ToString().Equals((string)newValue));
+                ChannelModel.SetConfiguration(target);
                 return true;
             }
             else if (column == ColumnManager.TrueValueColumn)
@@ -165,7 +165,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
                 return base.GetValue(column);
             }
 
-            var columnHasModelProperty = ((T)ChannelModel).ActiveConfiguration.RequiredParameters((IOChannel) ChannelModel)
+            var columnHasModelProperty = ChannelModel.ActiveConfiguration.RequiredParameters(ChannelModel)
                 // convert the channel property keys to a UI column
                 .Select(property =>
                 {
@@ -243,7 +243,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
             if (column == ColumnManager.IOConfigColumn)
             {
                 // If the IO channel is not reserved, and we have more than 1 possible configuration, enable the IO Configuration column 
-                return (((T)ChannelModel).ReservedBy == null) && (((T)ChannelModel).PossibleConfigurations.Count() > 1);
+                return (ChannelModel.ReservedBy == null) && (ChannelModel.PossibleConfigurations.Count() > 1);
             }
             else
             {
@@ -251,7 +251,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
                 ColumnToPropertyKeyMap.TryGetValue(column, out var channelProperty);
                 if (null != channelProperty)
                 {
-                    if (((T)ChannelModel).ActiveConfiguration.RequiredParameters((IOChannel)ChannelModel).Contains(channelProperty))
+                    if (ChannelModel.ActiveConfiguration.RequiredParameters(ChannelModel).Contains(channelProperty))
                     {
                         if (column.IsNumericType() || (column == ColumnManager.TrueValueColumn) || (column == ColumnManager.ComplementaryColumn)
                             || (column == ColumnManager.LoadColumn) || (column == ColumnManager.DigitalOutputDefaultValueColumn) || (column == ColumnManager.VariableDefaultValueColumn))

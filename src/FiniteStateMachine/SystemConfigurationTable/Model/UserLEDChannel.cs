@@ -45,7 +45,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         {
             get
             {
-                yield return new UserLEDConfiguration() as ChannelConfiguration;
+                yield return new UserLEDConfiguration();
             }
         }
 

@@ -130,7 +130,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         private static bool CanRemoveVariable(ICommandParameter parameter, ICompositionHost host, DocumentEditSite site)
         {
             var sctParameter = parameter as SctCommandParameter;
-            var configurationTableViewModel = (parameter as SctCommandParameter)?.TableViewModel as ConfigurationTableViewModel;
+            var configurationTableViewModel = sctParameter?.TableViewModel as ConfigurationTableViewModel;
 
             if (sctParameter == null || configurationTableViewModel == null)
             {
