@@ -271,8 +271,8 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
 
             // Only the parameters the active configuration requires are exported, each as its
             // symbol name and the value's ToString text.
-            var propertyTuples = ( ActiveConfiguration.RequiredParameters( this )
-                .Select( symbol => new Tuple<string, string>( symbol.Name, this.GetPropertyValue( symbol ).ToString() ) ) );
+            var propertyTuples = ActiveConfiguration.RequiredParameters( this )
+                .Select( symbol => new Tuple<string, string>( symbol.Name, this.GetPropertyValue( symbol ).ToString() ) );
 
             var propertyDictionary = new Dictionary<string, string>();
             foreach( var item in propertyTuples )

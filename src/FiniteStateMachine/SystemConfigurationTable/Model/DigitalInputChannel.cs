@@ -52,7 +52,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
 
 		#region IO Channel Properties
 
-		public static readonly string ComplementaryProperty = ("ComplementaryProperty").NotLocalized();
+		public static readonly string ComplementaryProperty = "ComplementaryProperty".NotLocalized();
 		public static readonly PropertySymbol ComplementaryPropertySymbol = ExposeStaticProperty<DigitalInputChannel>(ComplementaryProperty,
 			obj => obj.Complementary,
 			(obj, value) => obj.Complementary = (bool)value,

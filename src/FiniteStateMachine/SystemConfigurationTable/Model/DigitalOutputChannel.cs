@@ -72,7 +72,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
 
 		#region IO Channel Properties
 
-		public static readonly string ReadbackDelayProperty = ("readback_delay").NotLocalized();
+		public static readonly string ReadbackDelayProperty = "readback_delay".NotLocalized();
 		public static readonly PropertySymbol ReadbackDelayPropertySymbol = ExposeStaticProperty<DigitalOutputChannel>(ReadbackDelayProperty,
 			obj => obj.ReadbackDelay,
 			(obj, value) => obj.ReadbackDelay = (int)value,

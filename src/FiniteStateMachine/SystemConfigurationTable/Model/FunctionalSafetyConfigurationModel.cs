@@ -250,9 +250,8 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         {
             var items = this.Channels.OfType<IOChannel>();
             // First throws when there is no digital input with the same number.
-            var something = items.First<IOChannel>(chan => chan.ChannelType == ChannelType.DigitalInput
+            return items.First<IOChannel>(chan => chan.ChannelType == ChannelType.DigitalInput
                                                   && chan.ChannelNumber == channel.ChannelNumber);
-            return something;
         }
         /// <summary>
         /// Returns the digital output channel that is contiguous to the given channel

@@ -182,7 +182,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
             {
                 // Any configuration of the same type already present is replaced, so a channel
                 // holds at most one configuration per type and the parsed one becomes active.
-                var defaultConfig = Components.FirstOrDefault((c => c.GetType() == component.GetType()));
+                var defaultConfig = Components.FirstOrDefault(c => c.GetType() == component.GetType());
                 RemoveComponent(defaultConfig);
                 this.ActiveConfiguration = (ChannelConfiguration)component;
             }
@@ -198,7 +198,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         {
             // Derived channels override this to offer more than the unused configuration; every
             // channel at least offers UnusedConfiguration.
-            get { return (new List<ChannelConfiguration>() { new UnusedConfiguration() }); }
+            get { return new List<ChannelConfiguration>() { new UnusedConfiguration() }; }
         }
 
         /// <summary>

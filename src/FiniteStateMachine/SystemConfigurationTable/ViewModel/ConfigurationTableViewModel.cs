@@ -86,11 +86,11 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
             // group is rebuilt. Unknown channel types are left untouched.
             switch (channelType)
             {
-                case Model.ChannelType.Analog:
+                case ChannelType.Analog:
                     visibleColumns.Clear();
                     visibleColumns.AddItems(ColumnManager.OrderedAnalogIOConfigurationColumnDescriptors.ToList());
                     break;
-                case Model.ChannelType.DigitalInput:
+                case ChannelType.DigitalInput:
                     visibleColumns.Clear();
                     visibleColumns.AddItems(ColumnManager.OrderedDigitalInputConfigurationColumnDescriptors.ToList());
                     break;
@@ -98,7 +98,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
                     visibleColumns.Clear();
                     visibleColumns.AddItems(ColumnManager.OrderedDigitalOutputConfigurationColumnDescriptors.ToList());
                     break;
-                case Model.ChannelType.Variable:
+                case ChannelType.Variable:
                     visibleColumns.Clear();
                     visibleColumns.AddItems(ColumnManager.OrderedVariableConfigurationColumnDescriptors.ToList());
                     break;
