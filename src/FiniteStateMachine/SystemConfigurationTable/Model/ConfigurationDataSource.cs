@@ -141,16 +141,16 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
                         {
                             // The rows removed are those of the configuration the channel leaves:
                             // OldValue when the change is executed, NewValue when it is undone.
-                            var variableChange = transactionItem.State == TransactionState.Executed ?
+                            var previousConfiguration = transactionItem.State == TransactionState.Executed ?
                                 transactionItem.AsPropertyChange<IOChannel, ChannelConfiguration>(IOChannel.ActiveConfigurationProperty).OldValue :
                                 transactionItem.AsPropertyChange<IOChannel, ChannelConfiguration>(IOChannel.ActiveConfigurationProperty).NewValue;
 
 
-                            RemoveWhere(content => variableChange.Faults.Select(f => f.RowContent).Contains(content));
-                            RemoveWhere(content => variableChange.Warnings.Select(f => f.RowContent).Contains(content));
+                            RemoveWhere(content => previousConfiguration.Faults.Select(f => f.RowContent).Contains(content));
+                            RemoveWhere(content => previousConfiguration.Warnings.Select(f => f.RowContent).Contains(content));
                             // Only faults are unsubscribed here, matching the subscriptions, which
                             // are placed on faults and never on warnings.
-                            variableChange.Faults.ForEach((f) => { f.RemoveObserver(this); });
+                            previousConfiguration.Faults.ForEach((f) => { f.RemoveObserver(this); });
                         }
                         var channelModelElement = modelElement as IOChannel;
                         channelModelElement.ChannelFaultsAndWarnings.ForEach((f) =>
@@ -220,9 +220,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
                     channel.AddObserver(this);
                     if(channel is IOChannel)
                     {
-                        var channelAsIChannel = (IOChannel)channel;
-                        channelAsIChannel.ChannelFaults.ForEach((f) => { f.AddObserver(this); });
-                        channelAsIChannel.ChannelFaultsAndWarnings.ForEach((f) => { Add(f.RowContent); });
+                        var ioChannel = (IOChannel)channel;
+                        ioChannel.ChannelFaults.ForEach((f) => { f.AddObserver(this); });
+                        ioChannel.ChannelFaultsAndWarnings.ForEach((f) => { Add(f.RowContent); });
                     }
                 }
             }

@@ -166,7 +166,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
 		/// <returns></returns>
 		public override Dfir.Node CreateDfirNode(Dfir.Diagram dfirDiagram)
 		{
-			DigitalInputNode parentNode = new DigitalInputNode(dfirDiagram, this.Name, this.ChannelNumber);
+			DigitalInputNode dfirNode = new DigitalInputNode(dfirDiagram, this.Name, this.ChannelNumber);
 
 			// Each required property becomes a name/string pair via ToString, so a true
 			// Complementary is written as "True" in the JSON.
@@ -186,9 +186,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
 			var reservedBy = this.HasOwner ? ReservedBy : null;
 			if (reservedBy != null) dictionary[IOChannel.ReservedByPropertySymbol.Name] = reservedBy.Name;
 
-			parentNode.Configuration = new ConfigurationJson(ActiveConfiguration.JsonName, dictionary);
+			dfirNode.Configuration = new ConfigurationJson(ActiveConfiguration.JsonName, dictionary);
 
-			return parentNode;
+			return dfirNode;
 		}
 
 

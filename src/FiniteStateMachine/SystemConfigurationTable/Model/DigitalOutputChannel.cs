@@ -241,7 +241,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
 		/// <returns></returns>
 		public override Dfir.Node CreateDfirNode(Dfir.Diagram dfirDiagram)
 		{
-			DigitalOutputNode parentNode = new DigitalOutputNode(dfirDiagram, this.Name, this.ChannelNumber);
+			DigitalOutputNode dfirNode = new DigitalOutputNode(dfirDiagram, this.Name, this.ChannelNumber);
 
 			// Only the parameters the active configuration asks for are written, each as its
 			// ToString text; an enum such as DefaultValue is written by name, for example "Flash".
@@ -260,9 +260,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
 			var reservedBy = this.HasOwner ? ReservedBy : null;
 			if (reservedBy != null) dictionary[IOChannel.ReservedByPropertySymbol.Name] = reservedBy.Name;
 
-			parentNode.Configuration = new ConfigurationJson(ActiveConfiguration.JsonName, dictionary);
+			dfirNode.Configuration = new ConfigurationJson(ActiveConfiguration.JsonName, dictionary);
 
-			return parentNode;
+			return dfirNode;
 		}
 
 		#endregion

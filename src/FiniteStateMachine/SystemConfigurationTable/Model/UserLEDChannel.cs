@@ -95,12 +95,12 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
             }
 
             // ReservedBy is read only when this channel has an owner.
-            var labViewChannelRef = this.HasOwner ? this.ReservedBy : null;
-            if (labViewChannelRef != null)
+            var reservedBy = this.HasOwner ? this.ReservedBy : null;
+            if (reservedBy != null)
             {
                 // When a reservation exists, its name is added under the ReservedBy symbol name.
                 // That entry overwrites a required parameter with the same key.
-                JSONData[IOChannel.ReservedByPropertySymbol.Name] = labViewChannelRef.Name;
+                JSONData[IOChannel.ReservedByPropertySymbol.Name] = reservedBy.Name;
             }
 
             dfirNode.Configuration = new ConfigurationJson(this.ActiveConfiguration.JsonName, JSONData);

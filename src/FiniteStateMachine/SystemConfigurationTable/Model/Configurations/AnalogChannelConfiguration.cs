@@ -187,12 +187,12 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
 
                 // The threshold runs from 1 to count, which gives 1 + 2 + 3 + 4 = 10 entries. A
                 // threshold above the count has no name.
-                for (int thresholds = 1; thresholds <= count; ++thresholds)
+                for (int threshold = 1; threshold <= count; ++threshold)
                 {
-                    var key = new Tuple<int, int>(count, thresholds);
+                    var key = new Tuple<int, int>(count, threshold);
                     // The threshold value fills the first placeholder of the localized format
                     // string.
-                    var name = string.Format(CultureInfo.CurrentCulture, formatString, thresholds);
+                    var name = string.Format(CultureInfo.CurrentCulture, formatString, threshold);
                     dictionary.Add(key, name);
                 }
             }
