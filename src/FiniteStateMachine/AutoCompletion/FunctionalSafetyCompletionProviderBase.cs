@@ -136,10 +136,10 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Aut
             // The cast assumes the definition is a FiniteStateMachineDefinition; any other
             // definition makes the 'as' yield null and the property access throw.
             FunctionalSafetyConfigurationModel configuration = (element.ElementServices.Definition as SourceModel.FiniteStateMachineDefinition).Configuration;
-            NationalInstruments.CompactRio.FunctionalSafety.Common.SafetyModuleType model = configuration.ModuleType;
+            NationalInstruments.CompactRio.FunctionalSafety.Common.SafetyModuleType moduleType = configuration.ModuleType;
             // The stored model is replaced only when none is held or the module type differs, so a
             // new configuration object of the same module type keeps the older instance.
-            if (_functionalSafetyConfigurationModel == null || _functionalSafetyConfigurationModel.ModuleType != model)
+            if (_functionalSafetyConfigurationModel == null || _functionalSafetyConfigurationModel.ModuleType != moduleType)
             {
                 _functionalSafetyConfigurationModel = configuration;
             }

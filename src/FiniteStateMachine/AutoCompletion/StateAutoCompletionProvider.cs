@@ -17,7 +17,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Aut
         /// <summary>
         /// List of LED names
         /// </summary>
-        private List<string> _ledName;
+        private List<string> _ledNames;
 
         /// <summary>
         /// List of output names
@@ -89,24 +89,24 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Aut
             {
                 // After removing '=' and whitespace, a line "Out1 = H" becomes "Out1H"; dropping its
                 // last character, the one just typed, gives "Out1".
-                string stateName = stringCurrentLine.Replace("=", string.Empty);
-                stateName = StringUtilities.RemoveAllWhiteSpace(stateName);
-                if (stateName.Length > 0)
+                string signalName = stringCurrentLine.Replace("=", string.Empty);
+                signalName = StringUtilities.RemoveAllWhiteSpace(signalName);
+                if (signalName.Length > 0)
                 {
-                    stateName = stateName.Substring(0, stateName.Length - 1);
+                    signalName = signalName.Substring(0, signalName.Length - 1);
                 }
                 // LED names are checked first, so a name in both lists gets the LED assignments.
-                if (_ledName.Contains(stateName))
+                if (_ledNames.Contains(signalName))
                 {
                     // After SetAutoCompletionItems, the stored list is the shared assignment list
                     // itself, so any later additions would change it.
                     SetAutoCompletionItems(_ledAssignments);
                 }
-                else if (VariableNames.Contains(stateName))
+                else if (VariableNames.Contains(signalName))
                 {
                     SetAutoCompletionItems(_variableAssignments);
                 }
-                else if (_outputNames.Contains(stateName))
+                else if (_outputNames.Contains(signalName))
                 {
                     SetAutoCompletionItems(_outputAssignments);
                 }
@@ -152,7 +152,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Aut
             base.GetListOfNamesToAutoComplete(element);
 
             var digitalOutputs = FunctionalSafetyConfigurationModel.DigitalOutputChannels;
-            _ledName = new List<string>();
+            _ledNames = new List<string>();
             _outputNames = new List<string>();
             foreach (DigitalOutputChannel digitalOutputChannel in digitalOutputs)
             {
@@ -160,7 +160,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Aut
                 if (digitalOutputChannel.ActiveConfiguration is UserLEDConfiguration)
                 {
                     AddToAutoCompletionItems(digitalOutputChannel.Name);
-                    _ledName.Add(digitalOutputChannel.Name);
+                    _ledNames.Add(digitalOutputChannel.Name);
                 }
                 else if (!(digitalOutputChannel.ActiveConfiguration is UnusedConfiguration) & !(digitalOutputChannel.ActiveConfiguration is ReservedConfiguration))
                 {
@@ -179,20 +179,20 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Aut
             _outputAssignments = new List<string>();
             _ledAssignments = new List<string>();
             
-            foreach (string i in Enum.GetNames(typeof(VariableChannel.VariableDefaultValue)))
+            foreach (string valueName in Enum.GetNames(typeof(VariableChannel.VariableDefaultValue)))
             {
-                _variableAssignments.Add(i);
+                _variableAssignments.Add(valueName);
             }
-            foreach (string i in Enum.GetNames(typeof(DigitalOutputChannel.DigitalOutputDefaultValue)))
+            foreach (string valueName in Enum.GetNames(typeof(DigitalOutputChannel.DigitalOutputDefaultValue)))
             {
-                _outputAssignments.Add(i);
+                _outputAssignments.Add(valueName);
             }
-            foreach (string i in Enum.GetNames(typeof(DigitalOutputChannel.DigitalOutputDefaultValue)))
+            foreach (string valueName in Enum.GetNames(typeof(DigitalOutputChannel.DigitalOutputDefaultValue)))
             {
                 // LEDs are offered every output default value except Passthrough.
-                if (!DigitalOutputChannel.DigitalOutputDefaultValue.Passthrough.ToString().Equals(i))
+                if (!DigitalOutputChannel.DigitalOutputDefaultValue.Passthrough.ToString().Equals(valueName))
                 {
-                    _ledAssignments.Add(i);
+                    _ledAssignments.Add(valueName);
                 }
             }
         }

@@ -45,9 +45,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Aut
             }
             // The text up to the caret is read, across lines, so line breaks are turned into spaces
             // so the backward scan treats them as word gaps.
-            string stringCurrentLine = editor.ActiveView.GetReader().Snapshot.Text.Substring(0, editor.Caret.Offset);
-            stringCurrentLine = stringCurrentLine.Replace('\r', ' ').Replace('\n', ' ');
-            int lengthOfString = stringCurrentLine.Length;
+            string textBeforeCaret = editor.ActiveView.GetReader().Snapshot.Text.Substring(0, editor.Caret.Offset);
+            textBeforeCaret = textBeforeCaret.Replace('\r', ' ').Replace('\n', ' ');
+            int lengthOfString = textBeforeCaret.Length;
             string partialWordTyped = string.Empty;
             bool isPartialWordOperator = false;
             // The scan walks back from the end to find the word before the one being typed and
@@ -75,7 +75,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Aut
                     }
                     break;
                 }
-                else if (stringCurrentLine[i] == ' ')
+                else if (textBeforeCaret[i] == ' ')
                 {
                     //this is the case for determining if a character was typed before
                     if (partialWordTyped.Length > 0)
@@ -100,7 +100,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Aut
                     {
                         // A character operator right before the word being typed, such as one
                         // reached first while scanning back, allows completion immediately.
-                        if (FunctionalSafetySyntaxLanguage.CharacterOperators.Contains(stringCurrentLine[i].ToString(CultureInfo.CurrentCulture)))
+                        if (FunctionalSafetySyntaxLanguage.CharacterOperators.Contains(textBeforeCaret[i].ToString(CultureInfo.CurrentCulture)))
                         {
                             isPartialWordOperator = true;
                             break;
@@ -110,7 +110,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Aut
                     // earlier word.
                     if (i < lengthOfString - 1)
                     {
-                        partialWordTyped = stringCurrentLine[i] + partialWordTyped;
+                        partialWordTyped = textBeforeCaret[i] + partialWordTyped;
                     }
                 }
             }

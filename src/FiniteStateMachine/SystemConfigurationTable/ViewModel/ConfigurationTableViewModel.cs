@@ -70,8 +70,8 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
             // another key type keep the base columns.
             if (groupDescription.Value != null && groupDescription.Value.GetType() == typeof(ChannelType))
             {
-                var fieldType = (ChannelType)groupDescription.Value;
-                SortColumns(fieldType, vm.VisibleColumns);
+                var channelType = (ChannelType)groupDescription.Value;
+                SortColumns(channelType, vm.VisibleColumns);
             }
         }
 

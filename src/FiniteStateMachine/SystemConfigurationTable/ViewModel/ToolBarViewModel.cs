@@ -95,13 +95,13 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         /// </summary>
         private static bool CanAddVariable(ICommandParameter parameter, ICompositionHost host, DocumentEditSite site)
         {
-            var textDocument = site.ActiveDocument as FiniteStateMachineDocument;
-            if (textDocument == null)
+            var document = site.ActiveDocument as FiniteStateMachineDocument;
+            if (document == null)
             {
                 return false;
             }
 
-            var configuration = textDocument.FiniteStateMachineDefinition.Configuration;
+            var configuration = document.FiniteStateMachineDefinition.Configuration;
             var existingVariableCount = configuration.Channels.OfType<VariableChannel>().Count();
             // Indexing Modules throws if the configuration's module type has no entry.
             var maximumVariables = ModuleCapabilities.Modules[configuration.ModuleType].NumberOfVariables;
