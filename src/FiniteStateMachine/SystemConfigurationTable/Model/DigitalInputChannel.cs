@@ -52,7 +52,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
 
 		#region IO Channel Properties
 
-		public static readonly string ComplementaryProperty = ("ComplementaryProperty").NotLocalized();
+		public static readonly string ComplementaryProperty = "ComplementaryProperty".NotLocalized();
 		public static readonly PropertySymbol ComplementaryPropertySymbol = ExposeStaticProperty<DigitalInputChannel>(ComplementaryProperty,
 			obj => obj.Complementary,
 			(obj, value) => obj.Complementary = (bool)value,
@@ -166,12 +166,12 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
 		/// <returns></returns>
 		public override Dfir.Node CreateDfirNode(Dfir.Diagram dfirDiagram)
 		{
-			DigitalInputNode parentNode = new DigitalInputNode(dfirDiagram, this.Name, this.ChannelNumber);
+			DigitalInputNode dfirNode = new DigitalInputNode(dfirDiagram, this.Name, this.ChannelNumber);
 
 			// Each required property becomes a name/string pair via ToString, so a true
 			// Complementary is written as "True" in the JSON.
 			var valuesToSave = ActiveConfiguration.RequiredParameters(this).Select
-				(symbol => new Tuple<string, string>(symbol.Name, ((object)this.GetPropertyValue(symbol)).ToString()));
+				(symbol => new Tuple<string, string>(symbol.Name, this.GetPropertyValue(symbol).ToString()));
 			Dictionary<string, string> dictionary = new Dictionary<string, string>();
 
 			foreach (var value in valuesToSave)
@@ -186,9 +186,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
 			var reservedBy = this.HasOwner ? ReservedBy : null;
 			if (reservedBy != null) dictionary[IOChannel.ReservedByPropertySymbol.Name] = reservedBy.Name;
 
-			parentNode.Configuration = new ConfigurationJson(ActiveConfiguration.JsonName, dictionary);
+			dfirNode.Configuration = new ConfigurationJson(ActiveConfiguration.JsonName, dictionary);
 
-			return parentNode;
+			return dfirNode;
 		}
 
 

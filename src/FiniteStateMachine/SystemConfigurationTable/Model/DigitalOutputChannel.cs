@@ -72,7 +72,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
 
 		#region IO Channel Properties
 
-		public static readonly string ReadbackDelayProperty = ("readback_delay").NotLocalized();
+		public static readonly string ReadbackDelayProperty = "readback_delay".NotLocalized();
 		public static readonly PropertySymbol ReadbackDelayPropertySymbol = ExposeStaticProperty<DigitalOutputChannel>(ReadbackDelayProperty,
 			obj => obj.ReadbackDelay,
 			(obj, value) => obj.ReadbackDelay = (int)value,
@@ -241,12 +241,12 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
 		/// <returns></returns>
 		public override Dfir.Node CreateDfirNode(Dfir.Diagram dfirDiagram)
 		{
-			DigitalOutputNode parentNode = new DigitalOutputNode(dfirDiagram, this.Name, this.ChannelNumber);
+			DigitalOutputNode dfirNode = new DigitalOutputNode(dfirDiagram, this.Name, this.ChannelNumber);
 
 			// Only the parameters the active configuration asks for are written, each as its
 			// ToString text; an enum such as DefaultValue is written by name, for example "Flash".
 			var valuesToSave = ActiveConfiguration.RequiredParameters(this).Select
-				(symbol => new Tuple<string, string>(symbol.Name, ((object)this.GetPropertyValue(symbol)).ToString()));
+				(symbol => new Tuple<string, string>(symbol.Name, this.GetPropertyValue(symbol).ToString()));
 			Dictionary<string, string> dictionary = new Dictionary<string, string>();
 
 			foreach (var value in valuesToSave)
@@ -260,9 +260,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
 			var reservedBy = this.HasOwner ? ReservedBy : null;
 			if (reservedBy != null) dictionary[IOChannel.ReservedByPropertySymbol.Name] = reservedBy.Name;
 
-			parentNode.Configuration = new ConfigurationJson(ActiveConfiguration.JsonName, dictionary);
+			dfirNode.Configuration = new ConfigurationJson(ActiveConfiguration.JsonName, dictionary);
 
-			return parentNode;
+			return dfirNode;
 		}
 
 		#endregion

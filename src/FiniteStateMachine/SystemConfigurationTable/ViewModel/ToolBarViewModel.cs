@@ -95,13 +95,13 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         /// </summary>
         private static bool CanAddVariable(ICommandParameter parameter, ICompositionHost host, DocumentEditSite site)
         {
-            var textDocument = site.ActiveDocument as FiniteStateMachineDocument;
-            if (textDocument == null)
+            var document = site.ActiveDocument as FiniteStateMachineDocument;
+            if (document == null)
             {
                 return false;
             }
 
-            var configuration = textDocument.FiniteStateMachineDefinition.Configuration;
+            var configuration = document.FiniteStateMachineDefinition.Configuration;
             var existingVariableCount = configuration.Channels.OfType<VariableChannel>().Count();
             // Indexing Modules throws if the configuration's module type has no entry.
             var maximumVariables = ModuleCapabilities.Modules[configuration.ModuleType].NumberOfVariables;
@@ -130,7 +130,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         private static bool CanRemoveVariable(ICommandParameter parameter, ICompositionHost host, DocumentEditSite site)
         {
             var sctParameter = parameter as SctCommandParameter;
-            var configurationTableViewModel = (parameter as SctCommandParameter)?.TableViewModel as ConfigurationTableViewModel;
+            var configurationTableViewModel = sctParameter?.TableViewModel as ConfigurationTableViewModel;
 
             if (sctParameter == null || configurationTableViewModel == null)
             {
