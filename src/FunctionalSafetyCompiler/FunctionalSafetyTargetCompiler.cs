@@ -29,7 +29,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
     internal class FunctionalSafetyTargetCompiler : TargetCompiler
     {
         /// <summary>
-        /// Created lazily by DefaultSymbols and left empty in the code shown.
+        /// Created lazily by DefaultSymbols and left empty.
         /// </summary>
         private static SortedList<string, string> _defaultSymbols;
         /// <summary>

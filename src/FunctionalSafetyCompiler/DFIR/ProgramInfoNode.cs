@@ -99,7 +99,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FunctionalSafetyCompil
         public int BuildNumber { get; set; }
 
         /// <summary>
-        /// Stored as given. The shown code applies no unit conversion and no range check.
+        /// Stored as given, with no unit conversion and no range check.
         /// </summary>
         public long FaultLatchTime { get; set; }
 
