@@ -72,7 +72,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         public override string JsonName
         {
             // This identifier is written to the generated JSON. It is shared by no other
-            // configuration shown here, because the output variants add an "_internal" or
+            // configuration, because the output variants add an "_internal" or
             // "_external" suffix.
             get { return "test_pulse"; }
         }

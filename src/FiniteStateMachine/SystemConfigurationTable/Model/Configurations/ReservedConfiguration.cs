@@ -135,7 +135,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Sys
         public override IEnumerable<PropertySymbol> RequiredParameters(IOChannel channel)
         {
             // This delegates to the owner's active configuration with the reserved channel as the
-            // argument. The configurations shown return parameters only for their own owner, so a
+            // argument. The configurations return parameters only for their own owner, so a
             // reserved channel normally gets an empty set.
             return ReservationOwner.ActiveConfiguration.RequiredParameters(channel);
         }
