@@ -38,7 +38,7 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
         }
 
         /// <summary>
-        /// Only shortened on Backspace and reset when the list is hidden; nothing shown appends to
+        /// Only shortened on Backspace and reset when the list is hidden; nothing in this class appends to
         /// it.
         /// </summary>
         private String _typed = string.Empty;
