@@ -176,9 +176,9 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
         /// <returns>The nine grid data for the terminal.</returns>
         protected override NineGridData GetTerminalGlyph(WireTerminal terminal)
         {
-            // A terminal needs no arrow when its wireable terminal is inout or is the end of the
-            // wire being previewed by the wiring tool; a null wireable terminal counts as not
-            // inout.
+            // A terminal keeps the base glyph, with no arrow, when its wireable terminal is not
+            // inout and is not the end of the wire being previewed by the wiring tool; a null
+            // wireable terminal counts as not inout.
             var keepBaseGlyph = terminal.ConnectedWireableTerminal?.Direction != Direction.InOut
                                 && WiringToolViewModel.PreviewWiringEnd != terminal.ConnectedTerminal;
 
