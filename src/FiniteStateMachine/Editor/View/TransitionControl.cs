@@ -1,5 +1,6 @@
 using NationalInstruments.Design;
 using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Editor.ViewModel;
+using NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.SourceModel;
 using NationalInstruments.SourceModel;
 
 namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Editor.View
@@ -9,8 +10,8 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
         public TransitionControl()
         {
             // Transitions always draw with an inner thickness of 2 and an outer thickness of 4.
-            InnerWireStrokeThickness = 2.0;
-            OuterWireStrokeThickness = 4.0;
+            InnerWireStrokeThickness = Transition.DefaultInnerWireThickness;
+            OuterWireStrokeThickness = Transition.DefaultOuterWireThickness;
         }
 
         /// <summary>
@@ -19,8 +20,8 @@ namespace NationalInstruments.CompactRio.FunctionalSafety.FiniteStateMachine.Edi
         /// </summary>
         protected override void UpdateStrokeThickness(WirePathPresentationState state)
         {
-            InnerWireStrokeThickness = 2.0;
-            OuterWireStrokeThickness = 4.0;
+            InnerWireStrokeThickness = Transition.DefaultInnerWireThickness;
+            OuterWireStrokeThickness = Transition.DefaultOuterWireThickness;
         }
 
         protected override void UpdateWireStatus()
